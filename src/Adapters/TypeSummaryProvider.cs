@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Attributes;
+using d;
+
+namespace Adapters
+{
+    /// <summary>
+    /// Gives the namespace text for a type, prefixed by its group only when entries sharing its key
+    /// and category span more than one group.
+    /// </summary>
+    internal class TypeSummaryProvider : ITypeSummaryProvider
+    {
+        private readonly ISummaryEntryCollector _summaryEntryCollector;
+        private readonly ISourceFileTypeNamespaceHelper _sourceFileTypeNamespaceHelper;
+
+        public TypeSummaryProvider(
+            ISummaryEntryCollector summaryEntryCollector,
+            ISourceFileTypeNamespaceHelper sourceFileTypeNamespaceHelper)
+        {
+            _summaryEntryCollector = summaryEntryCollector;
+            _sourceFileTypeNamespaceHelper = sourceFileTypeNamespaceHelper;
+        }
+
+        public string GetSummary(Type type)
+        {
+            List<SummaryEntry> summaryEntries =
+                _summaryEntryCollector.GetEntries();
+
+            // SingleOrDefault throws when more than one entry's subject type matches the type.
+            SummaryEntry? targetEntry = summaryEntries
+                .SingleOrDefault(entry => CoreExtensions.IsAssignableTo(entry.GetSubjectType(), type));
+
+            if (targetEntry == null)
+            {
+                return string.Empty;
+            }
+
+            List<SummaryEntry> grouped = _summaryEntryCollector.GetEntries()
+                .Where(entry =>
+                    entry.GetKey().Equals(targetEntry.GetKey())
+                    && entry.GetCategory().Equals(targetEntry.GetCategory()))
+                .ToList();
+
+            string fileNamespaces = _sourceFileTypeNamespaceHelper.GetNamespace(type);
+
+            // If every entry with the same key and category is in the target's group, the group
+            // adds no distinction and is left off.
+            if (grouped.Where(entry => entry.GetGroup() == targetEntry.GetGroup()).ToList().Count == grouped.Count)
+            {
+                return fileNamespaces;
+            }
+            return targetEntry.GetGroup() + fileNamespaces;
+        }
+    }
+}

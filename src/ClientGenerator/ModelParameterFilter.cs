@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using ClientGenerator.Core;
+using ClientGenerator.Models;
+
+namespace ClientGenerator;
+
+/// <summary>
+/// Decides whether a parameter or response refers to an API model.
+/// </summary>
+internal class ModelParameterFilter : BodySerializer
+{
+    /// <summary>
+    /// Only Thin mode ever reports a model. With isUpload set, upload, file and form flags and the
+    /// content type are not checked, so upload bodies can still count as models.
+    /// </summary>
+    public bool IsModelParameter(ClientSettings options, ParameterDescriptor response, bool isUpload = false)
+    {
+        if (options.Mode != ClientMode.Thin)
+        {
+            return false;
+        }
+
+        if (!isUpload)
+        {
+            if (response.IsUpload || response.IsFile || response.IsForm)
+            {
+                return false;
+            }
+        }
+
+        if (response.IsBytes || response.IsStream || response.IsDict)
+        {
+            return false;
+        }
+
+        // A missing content type passes; any other type must contain "json", so "application/json"
+        // passes and "text/plain" does not.
+        if (!isUpload && !string.IsNullOrEmpty(response.ContentType) && !response.ContentType.Contains("json"))
+        {
+            return false;
+        }
+
+        // Python builtin types are never models
+        if (!string.IsNullOrEmpty(response.ModelName))
+        {
+            var normalized = response.ModelName.ToLowerInvariant();
+            // Comparison is case-insensitive, so "String" and "List[int]" are treated as builtins
+            // too. Unlike the overload below, "bytes" is not in this list.
+            if (normalized == "str" || normalized == "string" || normalized == "int" ||
+                normalized == "integer" || normalized == "float" || normalized == "number" ||
+                normalized == "bool" || normalized == "boolean" ||
+                normalized.StartsWith("list[") || normalized.StartsWith("dict["))
+            {
+                return false;
+            }
+            return true; // Non-primitive ModelName = likely a BaseModel from API
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Applies no mode, upload or content-type checks; only the kind flags and the model name
+    /// decide.
+    /// </summary>
+    public bool IsModelParameter(ParameterDescriptor parameter)
+    {
+        if (parameter.IsBytes || parameter.IsStream || parameter.IsDict)
+        {
+            return false;
+        }
+
+        // Python builtin types are never models
+        if (!string.IsNullOrEmpty(parameter.ModelName))
+        {
+            var normalized = parameter.ModelName.ToLowerInvariant();
+            if (normalized == "str" || normalized == "string" || normalized == "int" ||
+                normalized == "integer" || normalized == "float" || normalized == "number" ||
+                normalized == "bool" || normalized == "boolean" || normalized == "bytes" ||
+                normalized.StartsWith("list[") || normalized.StartsWith("dict["))
+            {
+                return false;
+            }
+            return true;
+        }
+        return false;
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using Attributes;
+using CodeGen.Python;
+using Contracts;
+using Generation;
+using EvteNia.Core.Options.Fluent;
+
+namespace CodeGen.Support;
+
+internal static class FastApiServices
+{
+    public static IGenerationTask Generate(IGeneratorHost host, string target,
+        Action<IOptions> optionsAction = null)
+    {
+        // Host overloads cast to HostContext, so any other IGeneratorHost implementation throws
+        // InvalidCastException.
+        return GenerationPipeline.Create((HostContext)host, target, optionsAction, Register);
+    }
+
+    public static IGenerationStep Generate(IGeneratorHost host, Action<IOptions> optionsAction = null)
+    {
+        return GenerationPipeline.Create((HostContext)host, optionsAction, Register);
+    }
+
+    public static IGenerationTask Generate(IEnumerable<Type> types, string target,
+        Action<IOptions> optionsAction = null)
+    {
+        return GenerationPipeline.Create(types, target, optionsAction, Register);
+    }
+
+    public static IGenerationStep Generate(IEnumerable<Type> types, Action<IOptions> optionsAction = null)
+    {
+        return GenerationPipeline.Create(types, optionsAction, Register);
+    }
+
+    public static void Register(SimpleServiceProvider.ServiceProvider services)
+    {
+        services.Add<TypingImportTracker, TypingImportTracker>();
+        // Get is used as a probe so settings a caller registered earlier are kept. A default
+        // instance is added only when the lookup throws.
+        try
+        {
+            services.Get<FastApiSettings>();
+        }
+        catch
+        {
+            // The default instance has both IsEnabled and IsStrict set to false.
+            services.Add<FastApiSettings>((object)new FastApiSettings());
+        }
+
+        services.Add<TypeMapper, PythonTypeMapper>();
+        services.Add<RendererBase, PythonModelRenderer>();
+        services.Add<IConstructorWriter, PythonConstructorWriter>();
+        services.Add<IImportFormatter, PythonImportWriter>();
+        services.Add<INameConverter, PythonNameConverter>();
+        services.Add<IIndenter, TextIndenter>();
+        services.Add<ITypeAliasParser, TypeAliasParser>();
+        services.Add<ITypeImportProvider, TypeImportProvider>();
+        services.Add<CommentRenderer, DocstringFormatter2>();
+        services.Add<ITypeNameResolver, PythonTypeNameResolver>();
+        services.Add<INamingService, PythonParameterNamer>();
+    }
+}

@@ -1,0 +1,18 @@
+namespace CodeGen.Support
+{
+    using CodeGen.Python;
+    
+    internal static class PydanticModelCreator
+    {
+        /// <summary>
+        /// Builds a model with no fields, no documents and a null name.
+        /// </summary>
+        public static IGeneratorHost CreateEmptyModel()
+        {
+            return new CodeGen.Models.PydanticModel(
+                new System.Collections.Generic.List<e.FieldSpec>(),
+                new System.Collections.Generic.List<d.DocumentSpec>(),
+                null);
+        }
+    }
+}
