@@ -1,4 +1,5 @@
 using Abstractions;
+using CodeGen.Emission;
 using Options;
 using SimpleServiceProvider;
 

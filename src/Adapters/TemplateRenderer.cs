@@ -51,7 +51,7 @@ namespace Adapters
         {
             // The renderer is reset first so state from an earlier file does not carry into this
             // one.
-            _renderer.Initialize();
+            _renderer.ResetState();
             StringBuilder output = new StringBuilder();
             int lineCount = sourceFileMeta.Entries.Count;
             string contextName = sourceFileMeta.GetContextName() ?? string.Empty;
@@ -127,6 +127,7 @@ namespace Adapters
                 if (!imports.Contains(import))
                 {
                     stringBuilder.AppendLine(import);
+                    hasImports = true;
                 }
             }
 

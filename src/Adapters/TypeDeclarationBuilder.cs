@@ -65,7 +65,7 @@ namespace Adapters
                 DeclaredName = _typeReferenceBuilder.Build(type, 0)
             };
 
-            stringBuilder.Append(_renderer.Render(meta));
+            stringBuilder.Append(_renderer.RenderClassHeader(meta));
 
             if (!type.IsEnum && !type.IsInterface && _outputSettings.IsJsonConverterEnabled())
             {
@@ -89,7 +89,7 @@ namespace Adapters
                 // The base type is named only when it is neither mapped to a built-in target type
                 // nor excluded; otherwise no base type is emitted.
                 bool fromAnotherFileSource = type.BaseType != null
-                                             && !_typeMapper.IsMapped(type.BaseType)
+                                             && !_typeMapper.IsKnownType(type.BaseType)
                                              && !_typeExclusionFilter.IsExcluded(type.BaseType);
                 string baseTypeName = null;
                 if (fromAnotherFileSource)
@@ -129,7 +129,7 @@ namespace Adapters
                     Type = type,
                     IsPartial = false
                 };
-                stringBuilder.Append(_renderer.Render(classDeclarationMeta));
+                stringBuilder.Append(_renderer.RenderBaseList(classDeclarationMeta));
             }
 
             return stringBuilder.ToString();

@@ -117,7 +117,7 @@ namespace ClientGenerator
             // client created here when none is passed.
             if (model.RequestKind?.UseTimeout ?? false)
             {
-                var timeoutParam = _constructorGenerator.RenderTimeoutParameter(model.RequestKind!);
+                var timeoutParam = _constructorGenerator.FormatTimeout(model.RequestKind!);
                 sb.AppendLine($"        timeout = {timeoutParam}");
                 sb.AppendLine($"        self.client: {httpClientType} = client or {httpClientType}(timeout=timeout)");
             }
@@ -131,14 +131,14 @@ namespace ClientGenerator
             template.AppendLine(sb.ToString().TrimEnd());
 
             // Render retry check method
-            var retryCheckMethod = _helperMethodGenerator.RenderRetryCheckMethod(model);
+            var retryCheckMethod = _helperMethodGenerator.WriteExecuteWithRetry(model);
             // The helper generators return empty text when a feature is off, and empty text is
             // skipped so no blank gaps appear in the class.
             if (!string.IsNullOrEmpty(retryCheckMethod))
                 template.AppendLine(retryCheckMethod);
 
             // Render error handling as a separate method
-            var errorHandlingCode = _errorHandlingRenderer.RenderErrorHandling(model);
+            var errorHandlingCode = _errorHandlingRenderer.WriteExecuteRequest(model);
             if (!string.IsNullOrEmpty(errorHandlingCode))
                 template.AppendLine(errorHandlingCode);
         }
@@ -160,7 +160,7 @@ namespace ClientGenerator
             var resolvedName = _methodNamingService.ResolveClassName(path, model);
             // The service name is resolved after the class name, so operation-specific adjustments
             // override the settings-based name.
-            resolvedName = _methodNamingResolver.ResolveServiceName(resolvedName, operations);
+            resolvedName = _methodNamingResolver.AvoidReturnTypeClash(resolvedName, operations);
             // Example: a resolved name "PetStore" gives the module "pet_store".
             var moduleName = _snakeCaseConverter.ToSnakeCase(resolvedName);
 
@@ -174,7 +174,7 @@ namespace ClientGenerator
 
             host.AddAsyncClass(moduleName, handle => handle
                 .Configure(resolvedName, null, null)
-                .WithBody(writer => RenderAsyncService(writer, path, resolvedName, operations, model, context)));
+                .Configure(writer => RenderAsyncService(writer, path, resolvedName, operations, model, context)));
         }
 
         private void RenderAsyncService(IAsyncWriter template, string path, string className, IEnumerable<OperationModel> operations, ClientSettings model, RenderContext context)
@@ -244,7 +244,7 @@ namespace ClientGenerator
             // it.
             if (!string.IsNullOrEmpty(model.Endpoint))
             {
-                var endpointCode = _constructorGenerator.RenderEndpointConstant(model.Endpoint);
+                var endpointCode = _constructorGenerator.BuildBaseUrlFromEnvFunction(model.Endpoint);
                 if (!string.IsNullOrEmpty(endpointCode))
                     template.AppendLine(endpointCode);
             }
@@ -257,19 +257,19 @@ namespace ClientGenerator
             sb.AppendLine($"    \"\"\"HTTP client for {displayPath} operations.\"\"\"");
             sb.AppendLine();
 
-            var constructorParams = _constructorGenerator.RenderClassConstructorParameters(model, true);
+            var constructorParams = _constructorGenerator.BuildInitParameters(model, true);
             sb.AppendLine($"    def __init__({string.Join(", ", constructorParams)}):");
 
-            var assignmentsString = _constructorGenerator.RenderConstructorAssignments(model);
+            var assignmentsString = _constructorGenerator.BuildInitBody(model);
             sb.AppendLine(assignmentsString);
 
             template.AppendLine(sb.ToString().TrimEnd());
 
-            var serviceInstancesString = _constructorGenerator.RenderConstructorServiceInstances(model);
+            var serviceInstancesString = _constructorGenerator.BuildAuthHeadersMethod(model);
             if (!string.IsNullOrEmpty(serviceInstancesString))
                 template.AppendLine(serviceInstancesString);
 
-            var retryCheckMethod = _helperMethodGenerator.RenderRetryCheckMethod(model);
+            var retryCheckMethod = _helperMethodGenerator.WriteExecuteWithRetry(model);
             if (!string.IsNullOrEmpty(retryCheckMethod))
                 template.AppendLine(retryCheckMethod);
 
@@ -331,15 +331,15 @@ namespace ClientGenerator
             sb.AppendLine($"    \"\"\"HTTP client for {displayPath} operations.\"\"\"");
             sb.AppendLine();
 
-            var constructorParams = _constructorGenerator.RenderClassConstructorParameters(model, true);
+            var constructorParams = _constructorGenerator.BuildInitParameters(model, true);
             sb.AppendLine($"    def __init__({string.Join(", ", constructorParams)}):");
 
-            var assignmentsString = _constructorGenerator.RenderSyncConstructorAssignments(model);
+            var assignmentsString = _constructorGenerator.BuildSuperInitBody(model);
             sb.AppendLine(assignmentsString);
 
             template.AppendLine(sb.ToString().TrimEnd());
 
-            var serviceInstancesString = _constructorGenerator.RenderConstructorServiceInstances(model);
+            var serviceInstancesString = _constructorGenerator.BuildAuthHeadersMethod(model);
             if (!string.IsNullOrEmpty(serviceInstancesString))
                 template.AppendLine(serviceInstancesString);
 
@@ -351,7 +351,7 @@ namespace ClientGenerator
             // The list is materialized once so name resolution and both render passes see the same
             // operations in the same order.
             var operationList = operations.ToList();
-            var methodNameMap = _methodNamingResolver.ResolveMethodNames(operationList, model);
+            var methodNameMap = _methodNamingResolver.AssignMethodNames(operationList, model);
 
             foreach (var op in operationList)
             {
@@ -376,7 +376,7 @@ namespace ClientGenerator
         private void RenderMethods(IAsyncWriter template, IEnumerable<OperationModel> operations, ClientSettings model, RenderContext context, bool isSync = false)
         {
             var operationList = operations.ToList();
-            var methodNameMap = _methodNamingResolver.ResolveMethodNames(operationList, model);
+            var methodNameMap = _methodNamingResolver.AssignMethodNames(operationList, model);
 
             foreach (var op in operationList)
             {
@@ -396,8 +396,8 @@ namespace ClientGenerator
 
         private void RenderMethod<T>(T template, OperationModel operation, ClientSettings model, RenderContext context, bool isSync, string methodName) where T : ICodeWriter<T>
         {
-            var signature = _methodSignatureGenerator.GenerateMethodSignature(operation, model, methodName);
-            var httpCall = _httpCallGenerator.GenerateHttpCall(operation, model, isSync).TrimEnd();
+            var signature = _methodSignatureGenerator.BuildMethodSignature(operation, model, methodName);
+            var httpCall = _httpCallGenerator.RenderMethodBodyWithResult(operation, model, isSync).TrimEnd();
             // Four spaces indent the def inside the class; the generated call is expected to carry
             // its own deeper indentation.
             var method = "    " + signature + "\n" + httpCall;

@@ -59,7 +59,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         }
 
         // Generate URL construction (keep as base_url + url for unified client handling)
-        var urlPath = urlGenerator.Render(operation, options, urlOptions);
+        var urlPath = urlGenerator.RenderPath(operation, options, urlOptions);
         var urlVarName = reservedNames.Contains("url") ? "_url" : "url";
         builder.AppendLine($"        {urlVarName} = f\"{{self.base_url}}{urlPath}\"");
 
@@ -116,9 +116,9 @@ internal class MethodBodyEmitter : IHttpCallGenerator
 
             if (body.IsFormUrlEncoded())
             {
-                if (bodySerializationService.ShouldSerializeModel(body))
+                if (bodySerializationService.IsModelParameter(body))
                 {
-                    if (options.Mode() == ModelGenerationFormat.Pydantic)
+                    if (options.Mode == ClientMode.Pydantic)
                     {
                         builder.AppendLine($"        json_data = {requestBodyName}.model_dump(by_alias=True, exclude_none=True) if {requestBodyName} is not None else None");
                     }
@@ -144,7 +144,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             else if (body.IsVendorSpecific())
             {
                 // For vendor-specific content types, pass the body directly as JSON content
-                if (body.IsArray && options.Mode() == ModelGenerationFormat.Pydantic)
+                if (body.IsArray && options.Mode == ClientMode.Pydantic)
                 {
                     if (bodyIsOptional)
                     {
@@ -161,7 +161,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 }
                 bodyParamName = "json_data";
             }
-            else if (bodySerializationService.ShouldSerializeModel(options, body, false))
+            else if (bodySerializationService.IsModelParameter(options, body, false))
             {
                 // Use model_dump for serialization
                 // Check if parameter is optional (nullable)
@@ -188,7 +188,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             .Where(p => p.Location == ParameterLocation.Header)
             .ToList();
 
-        var hasAuthHeaders = !string.IsNullOrEmpty(options.ModuleName()) || !string.IsNullOrEmpty(options.ReturnType()) || options.HeaderOverrides != null && options.HeaderOverrides.Count > 0;
+        var hasAuthHeaders = !string.IsNullOrEmpty(options.ModuleName) || !string.IsNullOrEmpty(options.ReturnType) || options.HeaderOverrides != null && options.HeaderOverrides.Count > 0;
 
         var hasParameterHeaderParams = parameterHeaderParams != null && parameterHeaderParams.Any();
 
@@ -250,10 +250,10 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         {
             clientParams.Append($", headers={headersVarName}");
         }
-        var useRetry = options.RetryPolicy()?.IsEnabled ?? false;
-        var hasResponse = !returnTypeGenerator.IsVoidResponse(operation) || options.ErrorHandlers() != null;
+        var useRetry = options.RetryPolicy?.IsEnabled ?? false;
+        var hasResponse = !returnTypeGenerator.IsVoidResponse(operation) || options.ErrorHandlers != null;
 
-        if (useRetry && options.IsAsync())
+        if (useRetry && options.IsAsync)
         {
             builder.AppendLine("        async def request_func() -> Response:");
             builder.AppendLine($"            response = await self.client.{httpMethod}({clientParams})");
@@ -283,7 +283,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 builder.AppendLine("        self._execute_with_retry(request_func)");
             }
         }
-        else if (options.IsAsync())
+        else if (options.IsAsync)
         {
             builder.AppendLine($"        response = await self.client.{httpMethod}({clientParams})");
         }
@@ -293,9 +293,9 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         }
 
         // Process response
-        if (useBaseUrl && options.ErrorHandlers() != null)
+        if (useBaseUrl && options.ErrorHandlers != null)
         {
-            var awaitPrefix = options.IsAsync() ? "await " : "";
+            var awaitPrefix = options.IsAsync ? "await " : "";
             if (returnTypeGenerator.IsVoidResponse(operation))
             {
                 builder.AppendLine($"        {awaitPrefix}self._execute_request(response)");
@@ -306,9 +306,9 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 GenerateExecuteRequestReturn(builder, operation, options, "response.json()", "        ");
             }
         }
-        else if (options.ErrorHandlers() != null)
+        else if (options.ErrorHandlers != null)
         {
-            GenerateErrorHandling(builder, operation, options.ErrorHandlers(), options);
+            GenerateErrorHandling(builder, operation, options.ErrorHandlers, options);
         }
         else
         {
@@ -338,7 +338,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         }
 
         builder.AppendLine("        except HTTPStatusError as e:");
-        builder.Append(errorHandlingRenderer.Render(errorHandling, "            "));
+        builder.Append(errorHandlingRenderer.WriteStatusBranches(errorHandling, "            "));
     }
 
     private static readonly HashSet<string> PrimitiveTypes = new(StringComparer.OrdinalIgnoreCase) { "int", "str", "bool", "float" };
@@ -401,7 +401,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         var responseTypeName = response?.TypeName;
         var hasCompositeType = response?.CompositeType != null;
         var hasSchemas = response?.Schemas != null && response.Schemas.Any();
-        if (options == null || options.Mode() != ModelGenerationFormat.Pydantic)
+        if (options == null || options.Mode != ClientMode.Pydantic)
         {
             if (response != null && (response.ModelType != null || response.Type != null || response.CompositeType != null || response.Schemas != null && response.Schemas.Any()))
             {
@@ -515,7 +515,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
 
         if (!string.IsNullOrEmpty(model))
         {
-            if (options != null && options.Mode() == ModelGenerationFormat.Pydantic)
+            if (options != null && options.Mode == ClientMode.Pydantic)
             {
                 var isListModel = returnTypeGenerator.IsListResponse(operation);
                 var wrapperModelName = schema?.ModelType != null ? "$modelType" : model;

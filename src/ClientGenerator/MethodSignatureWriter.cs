@@ -45,7 +45,7 @@ internal class MethodSignatureWriter : IMethodSignatureGenerator
         var signature = new StringBuilder();
 
         // Start with def, prefixed by async for asynchronous clients
-        if (options.IsAsync())
+        if (options.IsAsync)
         {
             signature.Append("async ");
         }
@@ -60,7 +60,7 @@ internal class MethodSignatureWriter : IMethodSignatureGenerator
         else
         {
             var originalName = methodNamingService.GetOperationName(operation, operation.OperationGroup ?? "Default", options);
-            methodName = snakeCaseConverter.Convert(originalName);
+            methodName = snakeCaseConverter.ToSnakeCase(originalName);
         }
 
         // Handle Python reserved keywords

@@ -11,12 +11,12 @@ namespace ClientGenerator;
 internal class ModelParameterFilter : BodySerializer
 {
     /// <summary>
-    /// Only Thin mode ever reports a model. With isUpload set, upload, file and form flags and the
+    /// Only Pydantic mode ever reports a model, since only Pydantic models need serializing. With isUpload set, upload, file and form flags and the
     /// content type are not checked, so upload bodies can still count as models.
     /// </summary>
     public bool IsModelParameter(ClientSettings options, ParameterDescriptor response, bool isUpload = false)
     {
-        if (options.Mode != ClientMode.Thin)
+        if (options.Mode != ClientMode.Pydantic)
         {
             return false;
         }

@@ -32,7 +32,7 @@ internal class OperationNameAssigner : IMethodNamingResolver
             var groupName = operation.OperationGroup ?? "Default";
             var originalName = methodNamingService.GetEffectiveName(operation, existingOperationNames, groupName, operations, options);
 
-            var methodName = snakeCaseConverter.Convert(originalName);
+            var methodName = snakeCaseConverter.ToSnakeCase(originalName);
 
             // Ensure unique names by adding suffix if needed
             if (generatedNames.Contains(methodName))

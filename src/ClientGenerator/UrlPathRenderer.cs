@@ -33,7 +33,7 @@ namespace ClientGenerator
                 {
                     // Names must be assigned before PythonName is read; the assignment is repeated
                     // for every parameter in the second loop.
-                    ParameterNameAssigner.Assign(parameter, _namingService);
+                    ParameterNameAssigner.SanitizeParameterName(parameter, _namingService);
                     var parameterName = parameter.OriginalName ?? parameter.Name;
                     // Typed "{id:int}", optional "{id?}" and plain "{id}" forms are matched,
                     // ignoring case. The name is not regex-escaped, so special characters in it
@@ -48,7 +48,7 @@ namespace ClientGenerator
 
                 foreach (var parameter in operation.Parameters)
                 {
-                    ParameterNameAssigner.Assign(parameter, _namingService);
+                    ParameterNameAssigner.SanitizeParameterName(parameter, _namingService);
                     // Also rewrites quoted '@name' placeholders, for any parameter location, into
                     // f-string fields.
                     var placeholder = "'@" + parameter.OriginalName + "'";

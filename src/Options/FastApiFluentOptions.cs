@@ -2,6 +2,7 @@ using Adapters;
 using ClientGenerator;
 using ClientGenerator.Core;
 using CodeGen.Python;
+using CodeGen.Support;
 using EvteNia.Core.Options.Fluent;
 using EvteNia.OpenApi.Options.Fluent;
 using EvteNia.Python.Http.Shared.Options.Fluent;

@@ -1,5 +1,6 @@
 using ClientGenerator;
 using ClientGenerator.Core;
+using ClientGenerator.Models;
 
 namespace Options
 {

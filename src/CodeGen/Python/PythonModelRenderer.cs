@@ -244,7 +244,7 @@ namespace CodeGen.Python
             var hasInlineComment = false;
             if (context.gdd != null && !string.IsNullOrWhiteSpace(context.gdd.gcx))
             {
-                inlineComment = this.commentRenderer.__nabfbd10daf8965c8860b3582(context.gdd.gcx, context.ayj());
+                inlineComment = this.commentRenderer.FormatComment(context.gdd.gcx, context.ayj());
                 
                 // Check if it's an inline comment
                 hasInlineComment = inlineComment.StartsWith("  #") && !inlineComment.Contains('\n');
@@ -640,10 +640,10 @@ namespace CodeGen.Python
                 return name;
             
             var result = name;
-            // Both overloads of TextUtils.awd are applied, first with a string and then with a
+            // Both overloads of TextUtils.CleanIdentifier are applied, first with a string and then with a
             // char replacement.
-            result = TextUtils.awd(result, "_");
-            result = TextUtils.awd(result, '_');
+            result = TextUtils.CleanIdentifier(result, "_");
+            result = TextUtils.CleanIdentifier(result, '_');
             
             // Check for Python reserved word conflicts
             if (ReservedWords.IsReservedName(result))

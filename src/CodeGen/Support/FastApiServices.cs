@@ -34,6 +34,18 @@ internal static class FastApiServices
         return GenerationPipeline.Create(types, optionsAction, Register);
     }
 
+    /// <summary>
+    /// Registers everything a Python generation run uses: the model services, the Python
+    /// implementations of the generic abstractions, and the client generator.
+    /// </summary>
+    public static void ConfigureTargets(SimpleServiceProvider.ServiceProvider services)
+    {
+        Register(services);
+        Adapters.ServiceRegistrations.RegisterServices(services);
+        ServiceRegistration.RegisterServices(services);
+        ServiceRegistrar.RegisterServices(services);
+    }
+
     public static void Register(SimpleServiceProvider.ServiceProvider services)
     {
         services.Add<TypingImportTracker, TypingImportTracker>();
@@ -53,10 +65,10 @@ internal static class FastApiServices
         services.Add<RendererBase, PythonModelRenderer>();
         services.Add<IConstructorWriter, PythonConstructorWriter>();
         services.Add<IImportFormatter, PythonImportWriter>();
-        services.Add<INameConverter, PythonNameConverter>();
+        services.Add<INamingConvention, PythonNameConverter>();
         services.Add<IIndenter, TextIndenter>();
         services.Add<ITypeAliasParser, TypeAliasParser>();
-        services.Add<ITypeImportProvider, TypeImportProvider>();
+        services.Add<IDependancyGenerate, TypeImportProvider>();
         services.Add<CommentRenderer, DocstringFormatter2>();
         services.Add<ITypeNameResolver, PythonTypeNameResolver>();
         services.Add<INamingService, PythonParameterNamer>();

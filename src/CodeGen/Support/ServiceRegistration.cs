@@ -25,7 +25,7 @@ namespace CodeGen.Support
             cqm.Add<IEnumRenderer, EnumRenderer>();
             cqm.Add<IRenderPipeline, RenderPipeline>();
             cqm.Add<IDecoratorScanner, DecoratorScanner>();
-            cqm.Add<IImportCollector, ImportCollector>();
+            cqm.Add<IImportCollector, ImportCollector2>();
             cqm.Add<IConfigSource, ConfigSource>();
             // Validators run in list order, so required and type checks come before ranges,
             // defaults and aliases.
@@ -64,7 +64,7 @@ namespace CodeGen.Support
             cqm.Add<IClassHeaderRenderer, ClassHeaderRenderer>();
             cqm.Add<IModelValidator, ModelValidator>();
             cqm.Add<ITypeVarCollector, TypeVarCollector>();
-            cqm.Add<IDocstringFormatter, DocstringFormatter>();
+            cqm.Add<IDocstringFormatter, DocstringFormatter2>();
             cqm.Add<IModelConfigRenderer, ModelConfigRenderer>();
             // The extra-fields part is listed before the field part, and both share the same
             // context, config and enum renderer.

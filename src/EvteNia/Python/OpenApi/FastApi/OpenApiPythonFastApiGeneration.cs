@@ -80,15 +80,16 @@ namespace EvteNia.Python.OpenApi.FastApi
         }
 
         /// <summary>
-        /// FastApiSettings copies PydanticModels and IsStreaming by value at the time the services
-        /// are configured.
+        /// FastApiSettings copies PydanticModels, IsStreaming and FastApiValidation by value at the
+        /// time the services are configured.
         /// </summary>
         private static void ConfigurePythonFastApiServices(SimpleServiceProvider.ServiceProvider serviceProvider, FastApiOptions fastApiOptions)
         {
             serviceProvider.Add<FastApiSettings>(new FastApiSettings
             {
                 PydanticModels = fastApiOptions.PydanticModels,
-                IsStreaming = fastApiOptions.IsStreaming
+                IsStreaming = fastApiOptions.IsStreaming,
+                IsStrict = fastApiOptions.FastApiValidation
             });
             FastApiServices.ConfigureTargets(serviceProvider);
         }

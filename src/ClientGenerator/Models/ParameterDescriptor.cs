@@ -1,0 +1,44 @@
+namespace ClientGenerator.Models;
+
+/// <summary>
+/// The request body of an operation: its content type and what kind of value it carries.
+/// </summary>
+internal class ParameterDescriptor
+{
+    public string? ContentType { get; set; }
+
+    /// <summary>
+    /// The model name of the body, or a Python type name for other bodies.
+    /// </summary>
+    public string? ModelName { get; set; }
+
+    public string? TypeName => ModelName;
+
+    public string? Type => ModelName;
+
+    public bool IsArray { get; set; }
+
+    public bool IsCollection => IsArray;
+
+    public bool IsDict { get; set; }
+
+    public bool IsBytes { get; set; }
+
+    public bool IsStream => IsBytes;
+
+    public bool IsPrimitive { get; set; }
+
+    public bool IsJson => ContentType == null || ContentType.Contains("json");
+
+    public bool IsForm => ContentType == "application/x-www-form-urlencoded";
+
+    public bool IsUpload => ContentType != null && ContentType.StartsWith("multipart/");
+
+    public bool IsFile => IsUpload || ContentType == "application/octet-stream";
+
+    public bool IsFormUrlEncoded() => IsForm;
+
+    public bool IsMultiFormData() => IsUpload;
+
+    public bool IsVendorSpecific() => ContentType != null && ContentType.StartsWith("application/vnd.");
+}

@@ -1,0 +1,31 @@
+namespace h;
+
+/// <summary>
+/// Client timeouts in seconds; Timeout is the single overall value, the others one phase each.
+/// </summary>
+internal class TimeoutSettings
+{
+    public double? Timeout { get; set; }
+
+    public double? ConnectTimeout { get; set; }
+
+    public double? ReadTimeout { get; set; }
+
+    public double? WriteTimeout { get; set; }
+
+    public double? PoolTimeout { get; set; }
+
+    public bool UseTimeout => IsConfigured();
+
+    public bool IsConfigured() => Timeout.HasValue || ConnectTimeout.HasValue || ReadTimeout.HasValue || WriteTimeout.HasValue || PoolTimeout.HasValue;
+
+    public double? GetDefault() => Timeout;
+
+    public double? GetConnect() => ConnectTimeout;
+
+    public double? GetRead() => ReadTimeout;
+
+    public double? GetWrite() => WriteTimeout;
+
+    public double? GetPool() => PoolTimeout;
+}

@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Adapters;
+using Attributes;
+using CodeGen.Python;
+using CodeGen.Support;
+using e;
+using EvteNia.Core.Options.Fluent;
+using SimpleServiceProvider;
+
+namespace Generation
+{
+    internal interface IGenerationTask
+    {
+        void Generate();
+    }
+
+    internal interface IGenerationStep
+    {
+        void ExecuteWithResult(out GenerationResult result);
+    }
+
+    /// <summary>
+    /// The files a run produces, by path relative to the destination ("models/pet.py").
+    /// </summary>
+    internal class GenerationResult
+    {
+        public GenerationResult(Dictionary<string, string> files)
+        {
+            Files = files;
+        }
+
+        public Dictionary<string, string> Files { get; }
+    }
+
+    /// <summary>
+    /// Renders the files of a host: the configure action runs at once against the pipeline's
+    /// options; at generation the services action registers the language services, the naming
+    /// options name every file, and each file is rendered by the template renderer.
+    /// </summary>
+    internal class GenerationPipeline : IGenerationTask, IGenerationStep
+    {
+        private readonly HostContext host;
+        private readonly List<Type> types;
+        private readonly string? destinationPath;
+        private readonly Action<ServiceProvider>? services;
+        private readonly GenerationOptions options = new();
+
+        private GenerationPipeline(HostContext host, List<Type> types, string? destinationPath, Action<IOptions>? configure, Action<ServiceProvider>? services)
+        {
+            this.host = host;
+            this.types = types;
+            this.destinationPath = destinationPath;
+            this.services = services;
+            configure?.Invoke(options);
+        }
+
+        public static IGenerationTask Setup(IGeneratorHost host, string destinationPath, Action<IOptions> configure, Action<ServiceProvider> services)
+        {
+            return Create((HostContext)host, destinationPath, configure, services);
+        }
+
+        public static IGenerationStep Setup(IGeneratorHost host, Action<IOptions> configure, Action<ServiceProvider> services)
+        {
+            return Create((HostContext)host, configure, services);
+        }
+
+        public static IGenerationTask Create(HostContext host, string target, Action<IOptions> optionsAction, Action<ServiceProvider> services)
+        {
+            return new GenerationPipeline(host, new List<Type>(), target, optionsAction, services);
+        }
+
+        public static IGenerationStep Create(HostContext host, Action<IOptions> optionsAction, Action<ServiceProvider> services)
+        {
+            return new GenerationPipeline(host, new List<Type>(), null, optionsAction, services);
+        }
+
+        public static IGenerationTask Create(IEnumerable<Type> types, string target, Action<IOptions> optionsAction, Action<ServiceProvider> services)
+        {
+            var typeList = types.ToList();
+            return new GenerationPipeline(CreateTypeHost(typeList), typeList, target, optionsAction, services);
+        }
+
+        public static IGenerationStep Create(IEnumerable<Type> types, Action<IOptions> optionsAction, Action<ServiceProvider> services)
+        {
+            var typeList = types.ToList();
+            return new GenerationPipeline(CreateTypeHost(typeList), typeList, null, optionsAction, services);
+        }
+
+        public void Generate()
+        {
+            var files = Render();
+            options.Log($"Writing {files.Count} files to {destinationPath}", true);
+            new OutputWriter(options).Write(destinationPath!, files);
+        }
+
+        public void ExecuteWithResult(out GenerationResult result)
+        {
+            result = new GenerationResult(Render());
+        }
+
+        /// <summary>
+        /// One file per .NET type, holding an entry for that type.
+        /// </summary>
+        private static HostContext CreateTypeHost(List<Type> types)
+        {
+            var host = (HostContext)PydanticModelCreator.CreateEmptyModel();
+            foreach (var type in types)
+            {
+                var document = new d.DocumentSpec(type.Name) { OutputPath = type.Name, TargetPath = string.Empty };
+                document.AddEntry(new SummaryVersion { ClrType = type });
+                host.Documents.Add(document);
+            }
+
+            return host;
+        }
+
+        private Dictionary<string, string> Render()
+        {
+            var provider = new ServiceProvider();
+            RegisterServices(provider);
+            services?.Invoke(provider);
+            options.ApplyNaming(host.Documents);
+            var renderer = provider.Get<d.ITemplateRenderer>();
+            var files = new Dictionary<string, string>();
+            foreach (var document in host.Documents)
+            {
+                var path = string.IsNullOrEmpty(document.TargetPath) ? document.FileName + ".py" : document.TargetPath.Replace('\\', '/').Trim('/') + "/" + document.FileName + ".py";
+                options.Log("Rendering " + path, true);
+                files[path] = renderer.Render(document);
+            }
+
+            return files;
+        }
+
+        /// <summary>
+        /// The language-independent services of a run; the services action may replace any of them.
+        /// </summary>
+        private void RegisterServices(ServiceProvider provider)
+        {
+            var registry = new TypeRegistry(types);
+            provider.Add<d.IKnownTypeRegistry>(registry);
+            provider.Add<d.ITypeCollector>(registry);
+            provider.Add<d.ITypeNamespaceHelper>(registry);
+            provider.Add<d.ITypeNameProvider>(registry);
+            provider.Add<d.ISourceFileAdditionalContentRetriever>(registry);
+            provider.Add<d.IOutputSettings>(options);
+            provider.Add<d.IFileHeaderGenerator>(options);
+            provider.Add<d.ITemplateRenderer, TemplateRenderer>();
+            provider.Add<d.IEntryRenderer, EntryRenderer>();
+            provider.Add<d.IImportStatementGenerator, ImportStatementGenerator>();
+            provider.Add<d.IAmbiguousTypeResolver, AmbiguousTypeResolver>();
+        }
+    }
+}
