@@ -1,0 +1,53 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace EvteNia.Python.OpenApi.FastApi.Tests;
+
+public class GenerationTests
+{
+    [Fact]
+    public void Execute_WritesOneModuleEachForSchemasAndTags()
+    {
+        var output = Python.Generate(Python.PetStore);
+
+        Assert.Equal(new[] { "new_pet.py", "owner.py", "pet.py", "status.py" }, Directory.GetFiles(Path.Combine(output, "models")).Select(Path.GetFileName).Order());
+        Assert.Equal(new[] { "pets_service.py", "store_service.py" }, Directory.GetFiles(Path.Combine(output, "services")).Select(Path.GetFileName).Order());
+        var pet = File.ReadAllText(Path.Combine(output, "models/pet.py"));
+        Assert.Contains("from models.owner import Owner", pet);
+        Assert.Contains("    owner: Optional[Owner] = None", pet);
+        Assert.Contains("    tags: Optional[list[str]] = None", pet);
+        Assert.Contains("class Status(Enum):", File.ReadAllText(Path.Combine(output, "models/status.py")));
+        Assert.Contains("async def get_pet_by_id(self, pet_id: int) -> Pet:", File.ReadAllText(Path.Combine(output, "services/pets_service.py")));
+    }
+
+    [Fact]
+    public void GeneratedClient_SendsEachOperationAndReturnsTheParsedResponse()
+    {
+        var output = Python.Generate(Python.PetStore);
+
+        var result = Python.Run(output, Python.MockTransport.Replace("sent = []", @"
+replies = {'GET /pets': (200, [{'id': 1, 'name': 'Rex', 'status': 'sold'}]), 'POST /pets': (201, {'id': 2, 'name': 'Tom', 'status': 'sold'}),
+           'GET /pets/7': (200, {'id': 7}), 'DELETE /pets/7': (204, None), 'GET /store/inventory': (200, {'sold': 3})}
+sent = []") + @"
+from services.pets_service import PetsService
+from services.store_service import StoreService
+import models.new_pet, models.owner, models.status
+async def main():
+    pets = PetsService('http://api', client)
+    print(await pets.list_pets('r1', limit=5), await pets.create_pet({'name': 'Tom'}), await pets.get_pet_by_id(7),
+          await pets.delete_pet(7), await StoreService('http://api', client).get_inventory())
+    for request in sent:
+        print(request.method, request.url, request.headers.get('x-request-id'), request.content.decode())
+asyncio.run(main())
+");
+
+        Assert.Equal(@"[{'id': 1, 'name': 'Rex', 'status': 'sold'}] {'id': 2, 'name': 'Tom', 'status': 'sold'} {'id': 7} None {'sold': 3}
+GET http://api/pets?limit=5 r1 
+POST http://api/pets None {""name"": ""Tom""}
+GET http://api/pets/7 None 
+DELETE http://api/pets/7 None 
+GET http://api/store/inventory None 
+", result);
+    }
+}
