@@ -97,7 +97,10 @@ namespace Attributes
 
         public Action? Fallback { get; set; }
 
-        public object? FieldType => Type;
+        /// <summary>
+        /// The generated model or CLR type the field holds; a type expression stays as it is.
+        /// </summary>
+        public object? FieldType => Type is ClientGenerator.Models.ResponseTypeInfo { TypeName: null } info ? (object?)info.Model ?? info.ClrType : Type;
 
         public string? gdb => Alias;
 

@@ -6,18 +6,52 @@ namespace ClientGenerator
     {
         /// <summary>
         /// Renders the sync twin of a method: the same request sent through self.sync_client, in a
-        /// method whose name ends in "_sync".
+        /// method whose name ends in "_sync". Its error handling is written in the method, since
+        /// the shared _execute_request is async, and its retries go through the sync retry helper.
         /// </summary>
         private void RenderSyncVariant<T>(T template, OperationModel operation, ClientSettings model, RenderContext context, bool isSync, string methodName) where T : ICodeWriter<T>
         {
-            // The signature and body writers read IsAsync, so it is off while they write the twin.
+            if (model.ErrorHandlers != null)
+            {
+                template.AddImport("from httpx import HTTPStatusError");
+            }
+
+            WithoutAsync(model, () =>
+            {
+                var signature = _methodSignatureGenerator.BuildMethodSignature(operation, model, methodName);
+                var httpCall = _httpCallGenerator.RenderMethodBodyWithResult(operation, model, false).TrimEnd()
+                    .Replace("self._execute_with_retry(", "self._execute_with_retry_sync(");
+                RenderDecoratedMethod(template, operation, ConvertAsyncToSync("    " + signature + "\n" + httpCall));
+            });
+        }
+
+        /// <summary>
+        /// The retry helper; with sync methods also its sync twin, "_execute_with_retry_sync".
+        /// </summary>
+        private string WriteRetryHelpers<T>(T template, ClientSettings model) where T : ICodeWriter<T>
+        {
+            var helper = _helperMethodGenerator.WriteExecuteWithRetry(model);
+            if (string.IsNullOrEmpty(helper) || !model.AllowBody || !model.IsAsync)
+            {
+                return helper;
+            }
+
+            template.AddImport("import time");
+            WithoutAsync(model, () => helper += "\n" + ConvertAsyncToSync(_helperMethodGenerator.WriteExecuteWithRetry(model)));
+            return helper;
+        }
+
+        /// <summary>
+        /// The signature, body and helper writers read IsAsync, so it is off while they write sync
+        /// code.
+        /// </summary>
+        private static void WithoutAsync(ClientSettings model, System.Action write)
+        {
             var wasAsync = model.IsAsync;
             model.IsAsync = false;
             try
             {
-                var signature = _methodSignatureGenerator.BuildMethodSignature(operation, model, methodName);
-                var httpCall = _httpCallGenerator.RenderMethodBodyWithResult(operation, model, isSync).TrimEnd();
-                RenderDecoratedMethod(template, operation, ConvertAsyncToSync("    " + signature + "\n" + httpCall));
+                write();
             }
             finally
             {

@@ -131,7 +131,7 @@ namespace ClientGenerator
             template.AppendLine(sb.ToString().TrimEnd());
 
             // Render retry check method
-            var retryCheckMethod = _helperMethodGenerator.WriteExecuteWithRetry(model);
+            var retryCheckMethod = WriteRetryHelpers(template, model);
             // The helper generators return empty text when a feature is off, and empty text is
             // skipped so no blank gaps appear in the class.
             if (!string.IsNullOrEmpty(retryCheckMethod))
@@ -269,7 +269,7 @@ namespace ClientGenerator
             if (!string.IsNullOrEmpty(serviceInstancesString))
                 template.AppendLine(serviceInstancesString);
 
-            var retryCheckMethod = _helperMethodGenerator.WriteExecuteWithRetry(model);
+            var retryCheckMethod = WriteRetryHelpers(template, model);
             if (!string.IsNullOrEmpty(retryCheckMethod))
                 template.AppendLine(retryCheckMethod);
 
@@ -409,9 +409,9 @@ namespace ClientGenerator
         /// </summary>
         private string ConvertAsyncToSync(string asyncMethod)
         {
-            // Every def in the text is renamed, including nested ones. Example: "def get_pet("
-            // becomes "def get_pet_sync(".
-            return System.Text.RegularExpressions.Regex.Replace(asyncMethod, @"def (\w+)\(", "def $1_sync(");
+            // Only defs at method level are renamed, so nested helpers keep the names their calls
+            // use. Example: "    def get_pet(" becomes "    def get_pet_sync(".
+            return System.Text.RegularExpressions.Regex.Replace(asyncMethod, @"^    def (\w+)\(", "    def $1_sync(", System.Text.RegularExpressions.RegexOptions.Multiline);
         }
 
         private void RenderDecoratedMethod<T>(T template, OperationModel operation, string method) where T : ICodeWriter<T>

@@ -302,7 +302,10 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             }
             else
             {
-                builder.AppendLine($"        {awaitPrefix}self._execute_request(response)");
+                // A failed response returns what the error handling gave for its status.
+                builder.AppendLine($"        error_result = {awaitPrefix}self._execute_request(response)");
+                builder.AppendLine("        if response.is_error:");
+                builder.AppendLine("            return error_result");
                 GenerateExecuteRequestReturn(builder, operation, options, "response.json()", "        ");
             }
         }

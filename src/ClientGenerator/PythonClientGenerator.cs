@@ -158,13 +158,14 @@ internal class PythonClientGenerator : IClientCodeGenerator {
             // Timeout(2,5) under a comma-decimal locale.
             return $"Timeout({timeout.GetDefault()!.Value.ToString(CultureInfo.InvariantCulture)})";
         }
-        // Build custom Timeout with connect/read/write
-        List<string> timeoutParts = new List<string>();
+        // Build custom Timeout with connect/read/write; httpx takes per-phase values only after a
+        // default, so the phases left out have none.
+        List<string> timeoutParts = new List<string> { "None" };
         if (timeout.GetConnect().HasValue) timeoutParts.Add($"connect={timeout.GetConnect()!.Value.ToString(CultureInfo.InvariantCulture)}");
         if (timeout.GetRead().HasValue) timeoutParts.Add($"read={timeout.GetRead()!.Value.ToString(CultureInfo.InvariantCulture)}");
         if (timeout.GetWrite().HasValue) timeoutParts.Add($"write={timeout.GetWrite()!.Value.ToString(CultureInfo.InvariantCulture)}");
         if (timeout.GetPool().HasValue) timeoutParts.Add($"pool={timeout.GetPool()!.Value.ToString(CultureInfo.InvariantCulture)}");
-        // The parts keep a fixed order, e.g. connect 5 and read 30 give Timeout(connect=5,
+        // The parts keep a fixed order, e.g. connect 5 and read 30 give Timeout(None, connect=5,
         // read=30).
         return $"Timeout({string.Join(", ", timeoutParts)})";
     }

@@ -26,10 +26,9 @@ public class GenerationTests
     {
         var output = Python.Generate(Python.PetStore);
 
-        var result = Python.Run(output, Python.MockTransport.Replace("sent = []", @"
-replies = {'GET /pets': (200, [{'id': 1, 'name': 'Rex', 'status': 'sold'}]), 'POST /pets': (201, {'id': 2, 'name': 'Tom', 'status': 'sold'}),
-           'GET /pets/7': (200, {'id': 7}), 'DELETE /pets/7': (204, None), 'GET /store/inventory': (200, {'sold': 3})}
-sent = []") + @"
+        var result = Python.Run(output, Python.MockTransport(@"{'GET /pets': (200, [{'id': 1, 'name': 'Rex', 'status': 'sold'}]),
+    'POST /pets': (201, {'id': 2, 'name': 'Tom', 'status': 'sold'}), 'GET /pets/7': (200, {'id': 7}), 'DELETE /pets/7': (204, None),
+    'GET /store/inventory': (200, {'sold': 3})}") + @"
 from services.pets_service import PetsService
 from services.store_service import StoreService
 import models.new_pet, models.owner, models.status

@@ -48,14 +48,17 @@ internal static class Python
 
     /// <summary>
     /// Python that records each request in `sent` and answers from `replies`, a dict from
-    /// "METHOD path" to (status, json body).
+    /// "METHOD path" to (status, json body) or to a list of them, answered in turn; `client` and
+    /// `sync_client` send through it.
     /// </summary>
-    public const string MockTransport = @"
+    public static string MockTransport(string replies) => "replies = " + replies + @"
 sent = []
 def handler(request):
     sent.append(request)
-    status, body = replies.get(request.method + ' ' + request.url.path, (404, None))
+    reply = replies.get(request.method + ' ' + request.url.path, (404, None))
+    status, body = reply.pop(0) if isinstance(reply, list) else reply
     return httpx.Response(status, json=body) if body is not None else httpx.Response(status)
 client = httpx.AsyncClient(transport=httpx.MockTransport(handler))
+sync_client = httpx.Client(transport=httpx.MockTransport(handler))
 ";
 }
