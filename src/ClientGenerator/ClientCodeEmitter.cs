@@ -304,6 +304,7 @@ namespace ClientGenerator
             if (model.RetryPolicy?.Enabled ?? false)
             {
                 httpImports.Add("Response");
+                httpImports.Add("HTTPStatusError");
             }
             template.AddImport("from httpx import " + string.Join(", ", httpImports));
 

@@ -261,7 +261,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             builder.AppendLine("            return response");
             if (hasResponse)
             {
-                builder.AppendLine("        response = await self._execute_with_retry(request_func)");
+                AppendRetryResponse(builder, "await ", options);
             }
             else
             {
@@ -276,7 +276,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             builder.AppendLine("            return response");
             if (hasResponse)
             {
-                builder.AppendLine("        response = self._execute_with_retry(request_func)");
+                AppendRetryResponse(builder, "", options);
             }
             else
             {
@@ -327,6 +327,24 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         }
 
         return builder.ToString();
+    }
+
+    /// <summary>
+    /// With error handling, a failed response that the retries give up on goes to the error
+    /// handling instead of being raised here.
+    /// </summary>
+    private static void AppendRetryResponse(StringBuilder builder, string awaitPrefix, ClientSettings options)
+    {
+        if (options.ErrorHandlers == null)
+        {
+            builder.AppendLine($"        response = {awaitPrefix}self._execute_with_retry(request_func)");
+            return;
+        }
+
+        builder.AppendLine("        try:");
+        builder.AppendLine($"            response = {awaitPrefix}self._execute_with_retry(request_func)");
+        builder.AppendLine("        except HTTPStatusError as e:");
+        builder.AppendLine("            response = e.response");
     }
 
     private void GenerateErrorHandling(StringBuilder builder, OperationModel operation, ErrorHandlingPolicy errorHandling, ClientSettings? options = null)
