@@ -31,7 +31,8 @@ namespace ClientGenerator
             IImportManager serviceImportManager,
             ErrorRenderer errorHandlingRenderer,
             IHelperMethodGenerator helperMethodGenerator,
-            IClientCodeGenerator constructorGenerator)
+            IClientCodeGenerator constructorGenerator,
+            IDocumentationGenerator documentationGenerator)
         {
             _methodSignatureGenerator = methodSignatureGenerator ?? throw new ArgumentNullException(nameof(methodSignatureGenerator));
             _httpCallGenerator = httpCallGenerator ?? throw new ArgumentNullException(nameof(httpCallGenerator));
@@ -42,6 +43,7 @@ namespace ClientGenerator
             _errorHandlingRenderer = errorHandlingRenderer ?? throw new ArgumentNullException(nameof(errorHandlingRenderer));
             _helperMethodGenerator = helperMethodGenerator ?? throw new ArgumentNullException(nameof(helperMethodGenerator));
             _constructorGenerator = constructorGenerator ?? throw new ArgumentNullException(nameof(constructorGenerator));
+            _documentationGenerator = documentationGenerator ?? throw new ArgumentNullException(nameof(documentationGenerator));
         }
 
         /// <summary>
@@ -401,7 +403,7 @@ namespace ClientGenerator
             var httpCall = _httpCallGenerator.RenderMethodBodyWithResult(operation, model, isSync).TrimEnd();
             // Four spaces indent the def inside the class; the generated call is expected to carry
             // its own deeper indentation.
-            var method = "    " + signature + "\n" + httpCall;
+            var method = "    " + signature + "\n" + RenderDocstring(operation, model) + httpCall;
             RenderDecoratedMethod(template, operation, method);
         }
 
