@@ -107,17 +107,21 @@ internal class FastApiFluentOptions : IOpenApiFastApiFluentOptions
         // alone keep their earlier values when copied back.
         OptionsBag optionsData = new()
                                  {
+                                     StrictValidation = openApiOptions.StrictValidation,
+                                     OperationFilter = openApiOptions.OperationFilter,
+                                     HeaderFilter = openApiOptions.HeaderFilter,
                                      ResolveDuplicatesEnabled = openApiOptions.ResolveDuplicatesEnabled,
                                      StandardizeInvalidIdentifiers = openApiOptions.StandardizeInvalidIdentifiers,
                                      StandardizeInvalidPropertyNames = openApiOptions.StandardizeInvalidPropertyNames
                                  };
         OpenApiOptionsBuilder options = new(optionsData);
         configure(options);
-        // Only these three flags are written back; anything else the builder sets in the bag is
-        // dropped.
         openApiOptions.ResolveDuplicatesEnabled = optionsData.ResolveDuplicatesEnabled;
         openApiOptions.StandardizeInvalidIdentifiers = optionsData.StandardizeInvalidIdentifiers;
         openApiOptions.StandardizeInvalidPropertyNames = optionsData.StandardizeInvalidPropertyNames;
+        openApiOptions.StrictValidation = optionsData.StrictValidation;
+        openApiOptions.OperationFilter = optionsData.OperationFilter;
+        openApiOptions.HeaderFilter = optionsData.HeaderFilter;
         return this;
     }
 }
