@@ -1,11 +1,44 @@
 using System;
 using System.IO;
+using System.Linq;
+using EvteNia.Python.OpenApi.FastApi.Options.Fluent;
 using Xunit;
 
 namespace EvteNia.Python.OpenApi.FastApi.Tests;
 
 public class OptionTests
 {
+    private static readonly Action<IOpenApiFastApiFluentOptions> Renamed = o => o.WithPythonOptions(p => p.WithErrorHandling())
+        .WithNaming(n => n.Types(c => c.TypeName switch { "Pet" => "Animal", "PetsService" => "Animals", "BaseHttpService" => "HttpBase", _ => c.TypeName })
+            .Paths(c => c.Path == "models" ? "dto" : c.Path)
+            .FileNames(c => c.FileName + "_gen"));
+
+    [Fact]
+    public void Naming_RenamesClassesFoldersAndModulesAndEveryReferenceFollows()
+    {
+        var output = Python.Generate(Python.PetStore, Renamed);
+
+        var result = Python.Run(output, @"
+from services.pets_service_gen import Animals
+from dto.pet_gen import Animal
+import services.store_service_gen as store
+print(Animals.__bases__[0].__name__, store.StoreService.__bases__[0].__name__, Animals.get_pet_by_id.__annotations__['return'] is Animal)");
+
+        Assert.Equal("HttpBase HttpBase True\n", result);
+        Assert.Contains("from dto.owner_gen import Owner", File.ReadAllText(Path.Combine(output, "dto/pet_gen.py")));
+    }
+
+    [Fact]
+    public void IsolatedGeneration_ReturnsTheFilesTheWrittenRunWrites()
+    {
+        var output = Python.Generate(Python.PetStore, Renamed);
+
+        OpenApiPythonFastApiGeneration.SetupIsolatedGeneration(Python.PetStore, Renamed).ExecuteWithResult(out var result);
+
+        var written = Directory.GetFiles(output, "*", SearchOption.AllDirectories).ToDictionary(file => Path.GetRelativePath(output, file).Replace('\\', '/'), File.ReadAllText);
+        Assert.Equal(written.OrderBy(file => file.Key), result.Files.OrderBy(file => file.Key));
+    }
+
     [Fact]
     public void OpenApiFilters_LeaveOutRefusedOperationsAndHeaders()
     {
