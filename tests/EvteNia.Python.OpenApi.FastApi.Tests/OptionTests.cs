@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using EvteNia.Python.OpenApi.FastApi.Options.Fluent;
@@ -37,6 +38,69 @@ print(Animals.__bases__[0].__name__, store.StoreService.__bases__[0].__name__, A
 
         var written = Directory.GetFiles(output, "*", SearchOption.AllDirectories).ToDictionary(file => Path.GetRelativePath(output, file).Replace('\\', '/'), File.ReadAllText);
         Assert.Equal(written.OrderBy(file => file.Key), result.Files.OrderBy(file => file.Key));
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void Cleaning_EmptiesTheDestinationOrOnlyTheNamedFolders(bool cleanDestination)
+    {
+        var output = Python.Generate(Python.PetStore);
+        File.WriteAllText(Path.Combine(output, "stray.py"), "");
+        File.WriteAllText(Path.Combine(output, "models/old.py"), "");
+
+        OpenApiPythonFastApiGeneration.Setup(Python.PetStore, output, o => o.WithFileManagement(f =>
+        {
+            if (cleanDestination) f.CleanDestination();
+            else f.CleanDirectories("models");
+        })).Execute();
+
+        Assert.False(File.Exists(Path.Combine(output, "models/old.py")));
+        Assert.Equal(!cleanDestination, File.Exists(Path.Combine(output, "stray.py")));
+        Assert.True(File.Exists(Path.Combine(output, "models/pet.py")));
+    }
+
+    [Theory]
+    [InlineData("always", true, true)]
+    [InlineData("changed", true, false)]
+    [InlineData("new", false, false)]
+    public void OverwriteModes_DecideWhichExistingFilesAreRewritten(string mode, bool editedRewritten, bool unchangedRewritten)
+    {
+        var output = Python.Generate(Python.PetStore);
+        var edited = Path.Combine(output, "models/pet.py");
+        var unchanged = Path.Combine(output, "models/status.py");
+        File.AppendAllText(edited, "# edited\n");
+        File.SetLastWriteTimeUtc(unchanged, new DateTime(2000, 1, 1));
+        File.Delete(Path.Combine(output, "models/owner.py"));
+
+        OpenApiPythonFastApiGeneration.Setup(Python.PetStore, output, o => o.WithFileManagement(f => _ = mode switch
+        {
+            "always" => f.AlwaysOverwrite(),
+            "changed" => f.OnlyWhenModelChanged(),
+            _ => f.OnlyWhenNew()
+        })).Execute();
+
+        Assert.Equal(editedRewritten, !File.ReadAllText(edited).EndsWith("# edited\n"));
+        Assert.Equal(unchangedRewritten, File.GetLastWriteTimeUtc(unchanged).Year > 2000);
+        Assert.True(File.Exists(Path.Combine(output, "models/owner.py")));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Diagnostics_LogWrittenSkippedAndDeletedFilesAndVerboseAddsTheSteps(bool verbose)
+    {
+        var output = Python.Generate(Python.PetStore);
+        var log = new List<string>();
+
+        OpenApiPythonFastApiGeneration.Setup(Python.PetStore, output, o => o
+            .WithFileManagement(f => f.CleanDirectories("models").OnlyWhenNew())
+            .WithDiagnostics(d => (verbose ? d.Verbose() : d).WithLogger(log.Add))).Execute();
+
+        Assert.Contains("Deleted " + Path.Combine(output, "models", "pet.py"), log);
+        Assert.Contains("Written models/pet.py", log);
+        Assert.Contains("Skipped services/pets_service.py", log);
+        Assert.Equal(verbose, log.Contains("Rendering models/pet.py"));
     }
 
     [Fact]
