@@ -15,23 +15,23 @@ internal static class FastApiServices
     {
         // Host overloads cast to HostContext, so any other IGeneratorHost implementation throws
         // InvalidCastException.
-        return GenerationPipeline.Create((HostContext)host, target, optionsAction, Register);
+        return GenerationPipeline.Create((HostContext)host, target, optionsAction, ConfigureTargets);
     }
 
     public static IGenerationStep Generate(IGeneratorHost host, Action<IOptions> optionsAction = null)
     {
-        return GenerationPipeline.Create((HostContext)host, optionsAction, Register);
+        return GenerationPipeline.Create((HostContext)host, optionsAction, ConfigureTargets);
     }
 
     public static IGenerationTask Generate(IEnumerable<Type> types, string target,
         Action<IOptions> optionsAction = null)
     {
-        return GenerationPipeline.Create(types, target, optionsAction, Register);
+        return GenerationPipeline.Create(types, target, optionsAction, ConfigureTargets);
     }
 
     public static IGenerationStep Generate(IEnumerable<Type> types, Action<IOptions> optionsAction = null)
     {
-        return GenerationPipeline.Create(types, optionsAction, Register);
+        return GenerationPipeline.Create(types, optionsAction, ConfigureTargets);
     }
 
     /// <summary>
