@@ -15,9 +15,9 @@ using Implementations;
 namespace Adapters
 {
     /// <summary>
-    /// Renders one entry of a file: template text as written, or a model, enum or alias through the
-    /// model renderer; then fills each placeholder with the Python name of its type, importing the
-    /// generated types it names into the entry's file.
+    /// Renders one entry of a file: template text as written, or a .NET type, model, enum or alias
+    /// through the model renderer; then fills each placeholder with the Python name of its type,
+    /// importing the generated types it names into the entry's file.
     /// </summary>
     internal class EntryRenderer : IEntryRenderer, IFieldEmitter
     {
@@ -28,12 +28,17 @@ namespace Adapters
         private readonly ITypeAliasFormatter aliasFormatter;
         private readonly IIndenter indenter;
         private readonly ITypeAliasParser aliasParser;
+        private readonly ITypeDeclarationBuilder declarationBuilder;
+        private readonly IEnumDescriptorBuilder enumBuilder;
+        private readonly ITypeReferenceBuilder referenceBuilder;
+        private readonly ITypeExclusionFilter exclusionFilter;
         private SummaryVersion? current;
         private bool addImports;
         private StringBuilder body = new();
 
         public EntryRenderer(RendererBase renderer, TypeMapper typeMapper, CommentRenderer commentRenderer, IFieldWriter fieldWriter,
-            ITypeAliasFormatter aliasFormatter, IIndenter indenter, ITypeAliasParser aliasParser)
+            ITypeAliasFormatter aliasFormatter, IIndenter indenter, ITypeAliasParser aliasParser, ITypeDeclarationBuilder declarationBuilder,
+            IEnumDescriptorBuilder enumBuilder, ITypeReferenceBuilder referenceBuilder, ITypeExclusionFilter exclusionFilter)
         {
             this.renderer = renderer;
             this.typeMapper = typeMapper;
@@ -42,6 +47,10 @@ namespace Adapters
             this.aliasFormatter = aliasFormatter;
             this.indenter = indenter;
             this.aliasParser = aliasParser;
+            this.declarationBuilder = declarationBuilder;
+            this.enumBuilder = enumBuilder;
+            this.referenceBuilder = referenceBuilder;
+            this.exclusionFilter = exclusionFilter;
         }
 
         public string Render(SummaryVersion entry, bool resolveTypes, bool addImports)
@@ -57,6 +66,11 @@ namespace Adapters
             if (entry.AliasOf != null)
             {
                 return RenderAlias(entry);
+            }
+
+            if (entry.ClrType != null)
+            {
+                return RenderType(entry);
             }
 
             return RenderModel(entry);
@@ -123,13 +137,58 @@ namespace Adapters
                 return body.ToString();
             }
 
+            return RenderMembers(entry, classInfo.IsEnum);
+        }
+
+        /// <summary>
+        /// A .NET type: the declaration builder's header and base list, after the type variables
+        /// it declares, then its enum members or one field per public instance property, leaving
+        /// those of a generated base type to the base.
+        /// </summary>
+        private string RenderType(SummaryVersion entry)
+        {
+            var type = entry.ClrType!;
+            var declaration = Resolve(declarationBuilder.BuildDeclaration(type), entry.Requirements);
+            body = new StringBuilder();
+            foreach (var line in renderer.GetTypeVarLines())
+            {
+                body.AppendLine(line);
+            }
+
+            if (body.Length > 0)
+            {
+                body.AppendLine();
+            }
+
+            body.Append(declaration);
+            entry.Enum = type.IsEnum ? enumBuilder.Build(type, null) : null;
+            entry.Fields.Clear();
+            var inherited = type.BaseType != null && !exclusionFilter.IsExcluded(type.BaseType) ? System.Reflection.BindingFlags.DeclaredOnly : System.Reflection.BindingFlags.Default;
+            foreach (var property in type.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | inherited))
+            {
+                entry.Fields.Add(new FieldInfo
+                {
+                    Name = property.Name,
+                    Type = Resolve(referenceBuilder.Build(property.PropertyType, 0), entry.Requirements),
+                    IsOptional = new System.Reflection.NullabilityInfoContext().Create(property).ReadState == System.Reflection.NullabilityState.Nullable
+                });
+            }
+
+            return RenderMembers(entry, type.IsEnum);
+        }
+
+        /// <summary>
+        /// The body of a model after its declaration: docstring, then enum members or fields.
+        /// </summary>
+        private string RenderMembers(SummaryVersion entry, bool isEnum)
+        {
             body.AppendLine();
             if (!string.IsNullOrWhiteSpace(entry.Description))
             {
                 WriteLines(commentRenderer.ToDocstring(entry.Description!));
             }
 
-            if (classInfo.IsEnum)
+            if (isEnum)
             {
                 body.Append(renderer.RenderEnumMembers(entry.Enum!).TrimStart('\r', '\n'));
                 return body.ToString().TrimEnd();

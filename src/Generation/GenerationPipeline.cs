@@ -6,6 +6,7 @@ using Adapters;
 using Attributes;
 using CodeGen.Python;
 using CodeGen.Support;
+using Contracts;
 using e;
 using EvteNia.Core.Options.Fluent;
 using SimpleServiceProvider;
@@ -80,13 +81,13 @@ namespace Generation
         public static IGenerationTask Create(IEnumerable<Type> types, string target, Action<IOptions> optionsAction, Action<ServiceProvider> services)
         {
             var typeList = types.ToList();
-            return new GenerationPipeline(CreateTypeHost(typeList), typeList, target, optionsAction, services);
+            return new GenerationPipeline((HostContext)PydanticModelCreator.CreateEmptyModel(), typeList, target, optionsAction, services);
         }
 
         public static IGenerationStep Create(IEnumerable<Type> types, Action<IOptions> optionsAction, Action<ServiceProvider> services)
         {
             var typeList = types.ToList();
-            return new GenerationPipeline(CreateTypeHost(typeList), typeList, null, optionsAction, services);
+            return new GenerationPipeline((HostContext)PydanticModelCreator.CreateEmptyModel(), typeList, null, optionsAction, services);
         }
 
         public void Generate()
@@ -102,26 +103,37 @@ namespace Generation
         }
 
         /// <summary>
-        /// One file per .NET type, holding an entry for that type.
+        /// One file per .NET type, named after the Python name of its type once clashing names are
+        /// made distinct; its entry can name every type of the run through its placeholder.
         /// </summary>
-        private static HostContext CreateTypeHost(List<Type> types)
+        private void AddTypeDocuments(ServiceProvider provider, TypeRegistry registry)
         {
-            var host = (HostContext)PydanticModelCreator.CreateEmptyModel();
-            foreach (var type in types)
+            registry.NameResolver = provider.Get<ITypeNameResolver>();
+            provider.Get<d.IAmbiguousTypeResolver>().TryResolve(null);
+            var snakeCaseConverter = new ClientGenerator.SnakeCaseConverter();
+            var declarations = types.Select(type => registry.GetName(type))
+                .Select(name => new ServiceReference(name, new d.DocumentSpec(snakeCaseConverter.ToSnakeCase(name)) { OutputPath = name, TargetPath = string.Empty }))
+                .ToList();
+            for (var index = 0; index < types.Count; index++)
             {
-                var document = new d.DocumentSpec(type.Name) { OutputPath = type.Name, TargetPath = string.Empty };
-                document.AddEntry(new SummaryVersion { ClrType = type });
+                var document = declarations[index].Document;
+                document.Declaration = declarations[index];
+                var entry = document.AddEntry(new SummaryVersion { ClrType = types[index] });
+                entry.Requirements.AddRange(declarations.Select((declaration, number) => new TypeRequirement(TypeServices.Placeholder(number), declaration)));
                 host.Documents.Add(document);
             }
-
-            return host;
         }
 
         private Dictionary<string, string> Render()
         {
             var provider = new ServiceProvider();
-            RegisterServices(provider);
+            var registry = RegisterServices(provider);
             services?.Invoke(provider);
+            if (types.Count > 0)
+            {
+                AddTypeDocuments(provider, registry);
+            }
+
             options.ApplyNaming(host.Documents);
             var renderer = provider.Get<d.ITemplateRenderer>();
             var files = new Dictionary<string, string>();
@@ -137,10 +149,12 @@ namespace Generation
 
         /// <summary>
         /// The language-independent services of a run; the services action may replace any of them.
+        /// Returns the run's type registry.
         /// </summary>
-        private void RegisterServices(ServiceProvider provider)
+        private TypeRegistry RegisterServices(ServiceProvider provider)
         {
             var registry = new TypeRegistry(types);
+            provider.Add<TypeRegistry>(registry);
             provider.Add<d.IKnownTypeRegistry>(registry);
             provider.Add<d.ITypeCollector>(registry);
             provider.Add<d.ITypeNamespaceHelper>(registry);
@@ -152,6 +166,7 @@ namespace Generation
             provider.Add<d.IEntryRenderer, EntryRenderer>();
             provider.Add<d.IImportStatementGenerator, ImportStatementGenerator>();
             provider.Add<d.IAmbiguousTypeResolver, AmbiguousTypeResolver>();
+            return registry;
         }
     }
 }
