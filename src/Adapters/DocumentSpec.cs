@@ -48,7 +48,7 @@ namespace d
         /// </summary>
         public string? CustomTypeName { get; set; }
 
-        public string GetContextName() => OutputPath;
+        public string GetContextName() => Declaration?.Name ?? OutputPath;
 
         public bool IsCustomFile() => CustomTypeName != null;
 
