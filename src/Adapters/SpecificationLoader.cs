@@ -389,7 +389,8 @@ namespace Adapters
                 IsArray = type.IsList,
                 IsDict = content.Value.Schema?.Type == "object" && type.Model == null,
                 IsBytes = type.ClrType == typeof(byte[]),
-                IsPrimitive = type.ClrType != null && (type.ClrType.IsPrimitive || type.ClrType == typeof(string))
+                // A body of CLR types only holds no generated model, even when it is a list.
+                IsPrimitive = type.ClrType != null
             };
         }
 

@@ -141,9 +141,9 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 bodyParamName = requestBodyName;
                 isMultipartFormData = true;
             }
-            else if (body.IsVendorSpecific())
+            else if (body.IsVendorSpecific() || body.IsArray && !body.IsPrimitive && options.Mode == ClientMode.Pydantic)
             {
-                // For vendor-specific content types, pass the body directly as JSON content
+                // For vendor-specific content types and arrays of models, pass the body directly as JSON content
                 if (body.IsArray && options.Mode == ClientMode.Pydantic)
                 {
                     if (bodyIsOptional)

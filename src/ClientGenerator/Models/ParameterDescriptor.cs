@@ -26,6 +26,9 @@ internal class ParameterDescriptor
 
     public bool IsStream => IsBytes;
 
+    /// <summary>
+    /// True for a body that holds no generated model.
+    /// </summary>
     public bool IsPrimitive { get; set; }
 
     public bool IsJson => ContentType == null || ContentType.Contains("json");
