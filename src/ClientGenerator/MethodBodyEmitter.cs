@@ -120,7 +120,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 {
                     if (options.Mode == ClientMode.Pydantic)
                     {
-                        builder.AppendLine($"        json_data = {requestBodyName}.model_dump(by_alias=True, exclude_none=True) if {requestBodyName} is not None else None");
+                        builder.AppendLine($"        json_data = {requestBodyName}.model_dump(mode='json', by_alias=True, exclude_none=True) if {requestBodyName} is not None else None");
                     }
                     else
                     {
@@ -148,11 +148,11 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 {
                     if (bodyIsOptional)
                     {
-                        builder.AppendLine($"        json_data = [item.model_dump(by_alias=True, exclude_none=True) for item in {requestBodyName}] if {requestBodyName} is not None else None");
+                        builder.AppendLine($"        json_data = [item.model_dump(mode='json', by_alias=True, exclude_none=True) for item in {requestBodyName}] if {requestBodyName} is not None else None");
                     }
                     else
                     {
-                        builder.AppendLine($"        json_data = [item.model_dump(by_alias=True, exclude_none=True) for item in {requestBodyName}]");
+                        builder.AppendLine($"        json_data = [item.model_dump(mode='json', by_alias=True, exclude_none=True) for item in {requestBodyName}]");
                     }
                 }
                 else
@@ -167,11 +167,11 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 // Check if parameter is optional (nullable)
                 if (bodyIsOptional)
                 {
-                    builder.AppendLine($"        json_data = {requestBodyName}.model_dump(by_alias=True, exclude_none=True) if {requestBodyName} is not None else None");
+                    builder.AppendLine($"        json_data = {requestBodyName}.model_dump(mode='json', by_alias=True, exclude_none=True) if {requestBodyName} is not None else None");
                 }
                 else
                 {
-                    builder.AppendLine($"        json_data = {requestBodyName}.model_dump(by_alias=True, exclude_none=True)");
+                    builder.AppendLine($"        json_data = {requestBodyName}.model_dump(mode='json', by_alias=True, exclude_none=True)");
                 }
                 bodyParamName = "json_data";
             }

@@ -26,6 +26,44 @@ asyncio.run(main())
     }
 
     [Fact]
+    public void PydanticModels_BodiesWithDatesEnumsAndListsAreSentAsJson()
+    {
+        var spec = Python.Spec(@"
+openapi: 3.0.3
+info: {title: Calendar, version: '1'}
+paths:
+  /events:
+    post:
+      operationId: addEvents
+      requestBody:
+        content:
+          application/json:
+            schema: {type: array, items: {$ref: '#/components/schemas/Event'}}
+      responses:
+        '204': {description: added}
+components:
+  schemas:
+    Kind: {type: string, enum: [talk, party]}
+    Event:
+      type: object
+      properties:
+        at: {type: string, format: date-time}
+        kind: {$ref: '#/components/schemas/Kind'}
+");
+        var output = Python.Generate(spec, options => options.WithFastApiOptions(fastApi => fastApi.WithPydanticModels()));
+
+        var result = Python.Run(output, Python.MockTransport("{'POST /events': (204, None)}") + @"
+from datetime import datetime
+from services.default_service import DefaultService
+from models.event import Event
+asyncio.run(DefaultService('http://api', client).add_events([Event(at=datetime(2026, 1, 2), kind='talk')]))
+print(sent[0].content.decode())
+");
+
+        Assert.Equal("[{\"at\": \"2026-01-02T00:00:00\", \"kind\": \"talk\"}]\n", result);
+    }
+
+    [Fact]
     public void FastApiValidation_RefusesValuesThatBreakTheSchemaConstraints()
     {
         var spec = Python.Spec(@"
