@@ -54,11 +54,6 @@ namespace d
 
         public string? GetCustomTypeName() => CustomTypeName;
 
-        /// <summary>
-        /// The Python module path, e.g. "models.pet".
-        /// </summary>
-        public string ModulePath => string.IsNullOrEmpty(TargetPath) ? FileName : TargetPath.Replace('/', '.').Replace('\\', '.').Trim('.') + "." + FileName;
-
         public SummaryVersion AddEntry(SummaryVersion entry)
         {
             entry.Document = this;

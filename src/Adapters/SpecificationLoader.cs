@@ -114,7 +114,7 @@ namespace Adapters
                 entry.AliasOf = schema.OneOf.Concat(schema.AnyOf).Select(member => (object)TypeOf(member)).ToList();
                 entry.IsUnion = true;
             }
-            else if (schema.Type == "object" && schema.Properties.Count == 0 && schema.AllOf.Count == 0 || schema.Type == "array" || schema.Type != null && schema.Type != "object")
+            else if (IsAlias(schema))
             {
                 entry.AliasOf = new List<object> { TypeOfInline(schema) };
             }
