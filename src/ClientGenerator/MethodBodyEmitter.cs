@@ -60,6 +60,10 @@ internal class MethodBodyEmitter : IHttpCallGenerator
 
         // Generate URL construction (keep as base_url + url for unified client handling)
         var urlPath = urlGenerator.RenderPath(operation, options, urlOptions);
+        foreach (var param in operation.Parameters?.Where(p => p.Location == ParameterLocation.Path) ?? Enumerable.Empty<ParameterModel>())
+        {
+            urlPath = urlPath.Replace("{" + param.PythonName + "}", "{" + ValueOf(param.PythonName) + "}");
+        }
         var urlVarName = reservedNames.Contains("url") ? "_url" : "url";
         builder.AppendLine($"        {urlVarName} = f\"{{self.base_url}}{urlPath}\"");
 
@@ -75,7 +79,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             {
                 // Use list values for query params that need multiple values
                 builder.AppendLine($"        {paramsVarName}: dict[str, Any] = {{");
-                builder.AppendLine("            k: (v if isinstance(v, list) else str(v))");
+                builder.AppendLine($"            k: ([{ValueOf("i")} for i in v] if isinstance(v, list) else str({ValueOf("v")}))");
                 builder.AppendLine("            for k, v in {");
                 foreach (var param in queryParams)
                 {
@@ -88,7 +92,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             else
             {
                 // Standard string conversion for single-value params
-                builder.AppendLine($"        {paramsVarName} = {{k: str(v) for k, v in {{");
+                builder.AppendLine($"        {paramsVarName} = {{k: str({ValueOf("v")}) for k, v in {{");
                 foreach (var param in queryParams)
                 {
                     var paramName = param.SanitizedName ?? param.ParameterName;
@@ -197,7 +201,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         {
             if (hasAuthHeaders && hasParameterHeaderParams)
             {
-                builder.AppendLine($"        {headersVarName}: dict[str, str] = {{k: str(v) for k, v in {{**self._get_auth_headers(), ");
+                builder.AppendLine($"        {headersVarName}: dict[str, str] = {{k: str({ValueOf("v")}) for k, v in {{**self._get_auth_headers(), ");
                 foreach (var param in parameterHeaderParams!)
                 {
                     var paramName = param.SanitizedName ?? param.ParameterName;
@@ -211,7 +215,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             }
             else
             {
-                builder.AppendLine($"        {headersVarName}: dict[str, str] = {{k: str(v) for k, v in {{");
+                builder.AppendLine($"        {headersVarName}: dict[str, str] = {{k: str({ValueOf("v")}) for k, v in {{");
                 foreach (var param in parameterHeaderParams!)
                 {
                     var paramName = param.SanitizedName ?? param.ParameterName;
@@ -346,6 +350,11 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         builder.AppendLine("        except HTTPStatusError as e:");
         builder.AppendLine("            response = e.response");
     }
+
+    /// <summary>
+    /// The Python expression that sends an enum member as its value and any other value as it is.
+    /// </summary>
+    private static string ValueOf(string? name) => $"getattr({name}, 'value', {name})";
 
     private void GenerateErrorHandling(StringBuilder builder, OperationModel operation, ErrorHandlingPolicy errorHandling, ClientSettings? options = null)
     {

@@ -49,4 +49,40 @@ DELETE http://api/pets/7 None
 GET http://api/store/inventory None 
 ", result);
     }
+
+    [Fact]
+    public void GeneratedClient_SendsEnumMembersAsTheirValues()
+    {
+        var spec = Python.Spec(@"
+openapi: 3.0.3
+info: {title: Shelves, version: '1'}
+paths:
+  /shelves/{genre}:
+    get:
+      tags: [shelves]
+      operationId: shelfOf
+      parameters:
+        - {name: genre, in: path, required: true, schema: {$ref: '#/components/schemas/Genre'}}
+        - {name: order, in: query, schema: {$ref: '#/components/schemas/Order'}}
+        - {name: X-Genre, in: header, schema: {$ref: '#/components/schemas/Genre'}}
+      responses:
+        '200': {description: ok}
+components:
+  schemas:
+    Genre: {type: string, enum: [fiction, science]}
+    Order: {type: string, enum: [asc, desc]}
+");
+        const string check = @"
+from services.shelves_service import ShelvesService
+from models.genre import Genre
+from models.order import Order
+asyncio.run(ShelvesService('http://api', client).shelf_of(Genre.science, order=Order.desc, x_genre=Genre.fiction))
+print(sent[0].url, sent[0].headers['x-genre'])
+";
+
+        foreach (var output in new[] { Python.Generate(spec), Python.Generate(spec, options => options.WithFastApiOptions(fastApi => fastApi.WithPydanticModels())) })
+        {
+            Assert.Equal("http://api/shelves/science?order=desc fiction\n", Python.Run(output, Python.MockTransport("{'GET /shelves/science': (200, None)}") + check));
+        }
+    }
 }
