@@ -130,8 +130,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                     {
                         builder.AppendLine($"        json_data = vars({requestBodyName}) if {requestBodyName} is not None else None");
                     }
-                    builder.AppendLine("        content_data = json.dumps(json_data).encode('utf-8') if json_data is not None else None");
-                    bodyParamName = "content_data";
+                    bodyParamName = "json_data";
                 }
                 else
                 {
@@ -145,9 +144,10 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 bodyParamName = requestBodyName;
                 isMultipartFormData = true;
             }
-            else if (body.IsVendorSpecific() || body.IsArray && !body.IsPrimitive && options.Mode == ClientMode.Pydantic)
+            else if (body.IsVendorSpecific() && !bodySerializationService.IsModelParameter(options, body, false) || body.IsArray && !body.IsPrimitive && options.Mode == ClientMode.Pydantic)
             {
-                // For vendor-specific content types and arrays of models, pass the body directly as JSON content
+                // For vendor-specific content types and arrays of models, pass the body directly as JSON content;
+                // a single Pydantic model of a vendor JSON type is dumped below
                 if (body.IsArray && options.Mode == ClientMode.Pydantic)
                 {
                     if (bodyIsOptional)
@@ -239,7 +239,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         {
             if (isRawContent)
             {
-                clientParams.Append($", content={bodyParamName}");
+                clientParams.Append($", data={bodyParamName}");
             }
             else if (isMultipartFormData)
             {
@@ -431,6 +431,12 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         var responseTypeName = response?.TypeName;
         var hasCompositeType = response?.CompositeType != null;
         var hasSchemas = response?.Schemas != null && response.Schemas.Any();
+        if (response?.IsStreaming == true || IsStreamResponse(responseTypeName))
+        {
+            builder.AppendLine($"{indent}return response.content");
+            return;
+        }
+
         if (options == null || options.Mode != ClientMode.Pydantic)
         {
             if (response != null && (response.ModelType != null || response.Type != null || response.CompositeType != null || response.Schemas != null && response.Schemas.Any()))
@@ -439,12 +445,6 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 return;
             }
             builder.AppendLine($"{indent}return {returnValue}");
-            return;
-        }
-
-        if (response?.IsStreaming == true || IsStreamResponse(responseTypeName))
-        {
-            builder.AppendLine($"{indent}return response.content");
             return;
         }
 

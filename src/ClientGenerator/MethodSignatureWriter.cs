@@ -127,6 +127,7 @@ internal class MethodSignatureWriter : IMethodSignatureGenerator
                 }
 
                 allParameterNames.Add(desiredName);
+                param.SanitizedName = desiredName;
 
                 // Simple type annotations for direct usage
                 signature.Append(desiredName);

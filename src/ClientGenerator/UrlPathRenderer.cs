@@ -67,13 +67,14 @@ namespace ClientGenerator
         }
 
         /// <summary>
-        /// Doubles the braces of placeholders that are not path parameters so they stay literal in an f-string.
+        /// Doubles the braces of placeholders that are not parameters of the path so they stay literal in an f-string.
         /// </summary>
         private string EscapeUnknownPlaceholders(string path, OperationModel operation)
         {
-            // A path parameter whose PythonName is null is matched by its Name instead.
+            // A path parameter, or one whose quoted '@name' placeholder the path holds, is known;
+            // one whose PythonName is null is matched by its Name instead.
             var knownNames = operation.Parameters?
-                .Where(p => p.Location == ParameterLocation.Path)
+                .Where(p => p.Location == ParameterLocation.Path || (operation.Path ?? "").Contains("'@" + p.OriginalName + "'"))
                 .Select(p => p.PythonName ?? p.Name)
                 ?? Enumerable.Empty<string>();
             var known = new HashSet<string>(knownNames);

@@ -85,4 +85,72 @@ print(sent[0].url, sent[0].headers['x-genre'])
             Assert.Equal("http://api/shelves/science?order=desc fiction\n", Python.Run(output, Python.MockTransport("{'GET /shelves/science': (200, None)}") + check));
         }
     }
+
+    [Fact]
+    public void GeneratedClient_SendsEachParameterAndBodyWhereTheSpecPutsIt()
+    {
+        var spec = Python.Spec(@"
+openapi: 3.0.3
+info: {title: Items, version: '1'}
+paths:
+  /items/{id}:
+    get:
+      tags: [items]
+      operationId: getItem
+      parameters:
+        - {name: id, in: path, required: true, schema: {type: integer}}
+        - {name: id, in: query, schema: {type: string}}
+      responses:
+        '200': {description: ok, content: {application/octet-stream: {schema: {type: string, format: binary}}}}
+  /search/'@term':
+    get:
+      tags: [items]
+      operationId: find
+      parameters:
+        - {name: term, in: query, required: true, schema: {type: string}}
+      responses:
+        '204': {description: found}
+  /login:
+    post:
+      tags: [items]
+      operationId: login
+      requestBody:
+        required: true
+        content:
+          application/x-www-form-urlencoded:
+            schema: {$ref: '#/components/schemas/Login'}
+      responses:
+        '204': {description: in}
+  /notes:
+    post:
+      tags: [items]
+      operationId: addNote
+      requestBody:
+        required: true
+        content:
+          application/vnd.notes+json:
+            schema: {$ref: '#/components/schemas/Login'}
+      responses:
+        '204': {description: added}
+components:
+  schemas:
+    Login: {type: object, properties: {user: {type: string}}}
+");
+        const string check = @"
+from services.items_service import ItemsService
+from models.login import Login
+items = ItemsService('http://api', client)
+login = Login()
+login.user = 'ann'
+print(asyncio.run(items.get_item(7, id_query='x')), asyncio.run(items.find('cats')), asyncio.run(items.login(login)))
+";
+        const string sentLines = "\nfor request in sent:\n    print(request.method, request.url, request.content.decode())\n";
+        const string replies = "{'GET /items/7': (200, 'abc'), 'GET /search/cats': (204, None), 'POST /login': (204, None), 'POST /notes': (204, None)}";
+        const string expected = "b'\"abc\"' None None\nGET http://api/items/7?id=x \nGET http://api/search/cats?term=cats \nPOST http://api/login user=ann\n";
+
+        Assert.Equal(expected, Python.Run(Python.Generate(spec), Python.MockTransport(replies) + check + sentLines));
+        var pydantic = Python.Generate(spec, options => options.WithFastApiOptions(fastApi => fastApi.WithPydanticModels()));
+        Assert.Equal(expected + "POST http://api/notes {\"user\": \"ann\"}\n",
+            Python.Run(pydantic, Python.MockTransport(replies) + check + "asyncio.run(items.add_note(login))" + sentLines));
+    }
 }

@@ -132,11 +132,11 @@ internal class CodeContext
 internal static class ParameterNameAssigner
 {
     /// <summary>
-    /// Sets the Python name of a parameter from its specification name; running it again gives the
-    /// same name.
+    /// Sets the Python name of a parameter from its specification name; running it again keeps the
+    /// name already set, so a name the signature made unique stays.
     /// </summary>
     public static void SanitizeParameterName(ParameterModel parameter, INamingService namingService)
     {
-        parameter.SanitizedName = namingService.ToParameterName(parameter.Name);
+        parameter.SanitizedName ??= namingService.ToParameterName(parameter.Name);
     }
 }
