@@ -1,5 +1,7 @@
 using System;
 
+using System.Globalization;
+
 using System.Text;
 
 using System.Linq;
@@ -40,8 +42,8 @@ internal class RetryWriter : IHelperMethodGenerator
         _ = sb.AppendLine($"    {optionsSyncModifier}def _execute_with_retry(self, request_func: {requestType}) -> Response:");
         _ = sb.AppendLine($"        \"\"\"Execute request with exponential backoff retry for status codes [{statusCodes}].\"\"\"");
         _ = sb.AppendLine($"        max_attempts = {retryConfig.MaxAttempts}");
-        _ = sb.AppendLine($"        base_delay = {retryConfig.BaseDelay}");
-        _ = sb.AppendLine($"        max_delay = {retryConfig.MaxDelay}");
+        _ = sb.AppendLine($"        base_delay = {retryConfig.BaseDelay.ToString(CultureInfo.InvariantCulture)}");
+        _ = sb.AppendLine($"        max_delay = {retryConfig.MaxDelay.ToString(CultureInfo.InvariantCulture)}");
         _ = sb.AppendLine($"        retry_status_codes = [{statusCodes}]");
         _ = sb.AppendLine();
         _ = sb.AppendLine("        for attempt in range(max_attempts):");

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Xunit;
 
 namespace EvteNia.Python.OpenApi.FastApi.Tests;
@@ -91,6 +92,8 @@ print(*[{'authorization': request.headers['authorization']} for request in sent]
     [Fact]
     public void Retries_SendAgainOnListedStatusesUpToTheAttemptCount()
     {
+        // A comma-decimal culture must not reach the delays written into the Python.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         var output = Python.Generate(Python.PetStore, options => options.WithPythonOptions(python => python.WithRetries(3, 0.01, 0.02, 503)));
 
         var result = Python.Run(output, Inventory + Python.MockTransport("{'GET /store/inventory': [(503, {}), (503, {}), (200, {'sold': 1}), (503, {}), (503, {}), (503, {}), (400, {})]}") + @"
