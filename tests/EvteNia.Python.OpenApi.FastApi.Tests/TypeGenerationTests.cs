@@ -11,16 +11,16 @@ namespace EvteNia.Python.OpenApi.FastApi.Tests
         [Fact]
         public void Generate_WritesOneImportableModulePerType()
         {
-            var folder = Generate(typeof(Animal), typeof(IPet), typeof(Status), typeof(Page<>), typeof(Dog));
+            var folder = Generate(typeof(Animal), typeof(IPet), typeof(Status), typeof(Page<>), typeof(Dog), typeof(Shelter<>));
 
             var result = Python.Run(folder, @"
-import animal, pet, status, page, dog
+import animal, pet, status, page, dog, shelter
 print([base.__name__ for base in dog.Dog.__bases__], status.Status.Sold.value, dog.Dog.__annotations__)
-print(page.Page.__parameters__, animal.Animal.__annotations__)
+print(page.Page.__parameters__, animal.Animal.__annotations__, shelter.Shelter.__parameters__)
 ");
 
             Assert.Equal(@"['Animal', 'Pet'] 1 {'State': <enum 'Status'>, 'Friends': page.Page[animal.Animal]}
-(~T,) {'Name': <class 'str'>, 'Born': typing.Optional[datetime.datetime]}
+(~T,) {'Name': <class 'str'>, 'Born': typing.Optional[datetime.datetime]} (~T,)
 ", result);
         }
 
@@ -48,6 +48,8 @@ print(page.Page.__parameters__, animal.Animal.__annotations__)
         public class Page<T> { public List<T> Items { get; set; } public int Total { get; set; } }
 
         public class Dog : Animal, IPet { public Status State { get; set; } public Page<Animal> Friends { get; set; } }
+
+        public abstract class Shelter<T> { public List<T> Residents { get; set; } }
     }
 }
 

@@ -203,7 +203,7 @@ namespace CodeGen.Python
             {
                 baseList.Add(context.axi());
             }
-            else if (hasTypeVars && !this.isAbstract)
+            else if (hasTypeVars)
             {
                 baseList.Add($"Generic[{string.Join(", ", this.typeVarNames)}]");
             }
