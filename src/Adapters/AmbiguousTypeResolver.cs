@@ -57,7 +57,7 @@ namespace Adapters
                     List<Type> groupTypes = customTypes
                         .Where(type =>
                             (microServiceType == null ||
-                             !CoreExtensions.IsAssignableTo(type, microServiceType)) &&
+                             !CoreExtensions.IsAssignableTo(microServiceType, type)) &&
                             _typeNameProvider.GetName(type) == groupName)
                         .ToList();
 

@@ -58,9 +58,7 @@ namespace Adapters
             typeConfiguration.Versions.AddRange(alternativeComment.VersionCollectionCallback?.Invoke(type) ??
                                                 Array.Empty<SummaryVersion>());
 
-            // The removed-version result goes through VersionAdded, after the other version
-            // setters, so it is the last value passed to that setter.
-            typeConfiguration.VersionAdded(alternativeComment.VersionRemovedCallback?.Invoke(type));
+            typeConfiguration.VersionRemoved(alternativeComment.VersionRemovedCallback?.Invoke(type));
         }
     }
 }

@@ -196,14 +196,13 @@ internal class TypeAliasFormatter : ITypeAliasFormatter
     /// </summary>
     public bool MatchesMappedType(string memberExpr, Type referencedBase, string discriminatorField, string discriminatorValue)
     {
-        // referencedBase is only null-checked; the match itself depends only on the discriminator
-        // field and value.
+        // The referenced base type's name is mapped, with the discriminator value as its format.
         if (string.IsNullOrEmpty(memberExpr) || referencedBase == null)
         {
             return false;
         }
 
-        var expectedTypeName = MapBaseTypeToPythonType(discriminatorField, discriminatorValue);
+        var expectedTypeName = MapBaseTypeToPythonType(referencedBase.Name, discriminatorValue);
         // Comparison ignores case. When the mapping is empty, only an empty member expression
         // could match, and empty is already rejected above.
         return memberExpr.Equals(expectedTypeName, StringComparison.OrdinalIgnoreCase);

@@ -43,9 +43,8 @@ internal static class CaseConverter
             else if (char.IsUpper(current))
             {
                 var previousIsUpper = char.IsUpper(chars[i - 1]);
-                // Digits count as "not upper" here, so they trigger a split just like lowercase
-                // letters.
-                var nextIsLower = i < chars.Length - 1 && !char.IsUpper(chars[i + 1]);
+                // Only a lowercase letter next splits the run; a digit or separator does not.
+                var nextIsLower = i < chars.Length - 1 && char.IsLower(chars[i + 1]);
 
                 if (char.IsLetterOrDigit(chars[i - 1]) && (!previousIsUpper || nextIsLower))
                 {

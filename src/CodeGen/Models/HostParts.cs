@@ -78,6 +78,7 @@ namespace e
         private string? versionAdded;
         private string? versionChanged;
         private string? versionDeprecated;
+        private string? versionRemoved;
         private readonly List<string> usings = new();
         private readonly List<string> tags = new();
         private readonly Dictionary<string, int?> customValues = new();
@@ -103,6 +104,8 @@ namespace e
         public void VersionChanged(string? value) => versionChanged = value ?? versionChanged;
 
         public void VersionDeprecated(string? value) => versionDeprecated = value ?? versionDeprecated;
+
+        public void VersionRemoved(string? value) => versionRemoved = value ?? versionRemoved;
 
         public List<string> GetUsings() => usings;
 

@@ -24,12 +24,13 @@ internal class PythonConstructorWriter : IConstructorWriter
         sb.Append(Indent(1));
         sb.Append("def __init__(self");
 
-        foreach (var parameter in model.Parameters)
+        foreach (var parameter in model.Parameters.OrderBy(parameter => parameter.IsOptional))
         {
             var name = namingService.ToParameterName(parameter.Name);
             var type = parameter.TypeName;
-            // An optional parameter gets Optional[...] and a None default. Example: an optional
-            // int renders as ": Optional[int] = None" after the converted name.
+            // Required parameters come first. An optional parameter gets Optional[...] and a None
+            // default. Example: an optional int renders as ": Optional[int] = None" after the
+            // converted name.
             if (parameter.IsOptional)
             {
                 type = "Optional[" + type + "]";

@@ -23,12 +23,12 @@ internal class PythonImportWriter : IImportFormatter
         {
             if (import.Names == null || import.Names.Count == 0)
             {
-                return import.Path;
+                return "import " + module;
             }
         }
 
-        // Items take precedence over Names. Plain names get no alias.
-        var items = import.Items ?? import.Names
+        // Items, when there are any, take precedence over Names. Plain names get no alias.
+        var items = import.Items is { Count: > 0 } ? import.Items : import.Names
             .Select(name => new ImportItem { Name = name, Alias = null })
             .ToList();
 

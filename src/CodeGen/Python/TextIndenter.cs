@@ -18,7 +18,7 @@ internal class TextIndenter : IIndenter
     {
         if (level >= 1)
         {
-            return "    ";
+            return new string(' ', level * 4);
         }
 
         return new string(' ', level * 4);

@@ -106,13 +106,15 @@ internal class TypeAliasParser : ITypeAliasParser
     /// </summary>
     public string StripStringsAndComments(string source)
     {
-        var result = Regex.Replace(source, "#.*$", "", RegexOptions.Multiline);
+        // A hash inside a quoted string on the line does not start a comment.
+        var result = Regex.Replace(source, "^((?:[^'\"#\\n]|'(?:[^'\\\\\\n]|\\\\.)*'|\"(?:[^\"\\\\\\n]|\\\\.)*\")*)#.*$", "$1", RegexOptions.Multiline);
         result = Regex.Replace(result, "'''.*?'''", "", RegexOptions.Singleline);
         result = Regex.Replace(result, "\"\"\".*?\"\"\"", "", RegexOptions.Singleline);
         result = Regex.Replace(result, "(:\\s*TypeAlias\\s*=\\s*)\"([^\"]+)\"", "$1$2", RegexOptions.Multiline);
         // An optional f, r or b prefix is allowed. Backslash escapes are consumed, so an escaped
-        // quote does not end the string.
-        result = Regex.Replace(result, "[frb]?'(?:[^'\\\\]|\\\\.)*'", "", RegexOptions.Singleline);
+        // quote does not end the string. Double-quoted strings are kept whole here, so an
+        // apostrophe inside one starts no single-quoted string.
+        result = Regex.Replace(result, "(\"(?:[^\"\\\\]|\\\\.)*\")|[frb]?'(?:[^'\\\\]|\\\\.)*'", "$1", RegexOptions.Singleline);
         result = Regex.Replace(result, "[frb]?\"(?:[^\"\\\\]|\\\\.)*\"", "", RegexOptions.Singleline);
         return result;
     }

@@ -60,8 +60,8 @@ namespace CodeGen.Support
                     inImports = true;
                 }
                 
-                // Insert TypeVars after imports, before first class definition
-                if (!hasInserted && inImports && line.TrimStart().StartsWith("class "))
+                // Insert TypeVars after imports, before first class definition or its decorators
+                if (!hasInserted && inImports && (line.TrimStart().StartsWith("class ") || line.TrimStart().StartsWith("@")))
                 {
                     result.AppendLine();
                     result.Append(typeVarDeclarations.ToString());
