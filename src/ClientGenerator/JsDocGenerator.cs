@@ -146,11 +146,10 @@ internal class JsDocGenerator : IDocumentationGenerator
     {
         var wrapper = options.ResponseWrapper;
 
-        // A null wrapper is checked here, but whitespace is checked only further down, so an
-        // all-space wrapper still shows up in this branch.
+        // An empty or all-space wrapper counts as none, here as further down.
         if (operation?.ResponseType == null)
         {
-            if (wrapper == null)
+            if (string.IsNullOrWhiteSpace(wrapper))
             {
                 return "@returns {any} The API response";
             }

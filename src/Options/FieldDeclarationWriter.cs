@@ -92,9 +92,8 @@ internal class FieldDeclarationWriter : IFieldWriter
 
         if (!string.IsNullOrEmpty(context.Alias) && context.Alias != context.GetFieldName())
         {
-            // The alias goes inside single quotes without escaping, so a quote in it would break
-            // the generated literal.
-            arguments.Add($"alias='{context.Alias}'");
+            // The alias is escaped like the description, so a quote in it stays inside the literal.
+            arguments.Add($"alias=\"{EscapeString(context.Alias)}\"");
         }
 
         if (!string.IsNullOrEmpty(constraints.GetDescription()))
@@ -209,9 +208,9 @@ internal class FieldDeclarationWriter : IFieldWriter
 
                 return "\"" + EscapeString(text) + "\"";
             case int intValue:
-                return intValue.ToString();
+                return intValue.ToString(CultureInfo.InvariantCulture);
             case long longValue:
-                return longValue.ToString();
+                return longValue.ToString(CultureInfo.InvariantCulture);
             case double doubleValue:
                 return doubleValue.ToString(CultureInfo.InvariantCulture);
             case decimal decimalValue:

@@ -26,9 +26,8 @@ internal class PythonNameConverter : INamingConvention
     public string UnquoteName(string name)
     {
         var cleanName = name;
-        // Only a name wrapped in single quotes at both ends is unquoted. A single "'" also passes
-        // this test and gives a negative length to Substring.
-        if (cleanName.StartsWith("'") && cleanName.EndsWith("'"))
+        // Only a name wrapped in single quotes at both ends is unquoted; a lone "'" is not.
+        if (cleanName.Length >= 2 && cleanName.StartsWith("'") && cleanName.EndsWith("'"))
         {
             cleanName = cleanName.Substring(1, cleanName.Length - 2);
         }
