@@ -92,8 +92,8 @@ internal class FieldDeclarationWriter : IFieldWriter
 
         if (!string.IsNullOrEmpty(context.Alias) && context.Alias != context.GetFieldName())
         {
-            // The alias is escaped like the description, so a quote in it stays inside the literal.
-            arguments.Add($"alias=\"{EscapeString(context.Alias)}\"");
+            // Backslashes and quotes in the alias are escaped, so they stay inside the literal.
+            arguments.Add($"alias='{context.Alias.Replace("\\", "\\\\").Replace("'", "\\'")}'");
         }
 
         if (!string.IsNullOrEmpty(constraints.GetDescription()))
