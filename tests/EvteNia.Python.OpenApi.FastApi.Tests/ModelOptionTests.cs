@@ -26,7 +26,7 @@ asyncio.run(main())
     }
 
     [Fact]
-    public void PydanticModels_BodiesWithDatesEnumsAndListsAreSentAsJson()
+    public void PydanticModels_BodiesWithDatesEnumsListsAndInvalidNamesAreSentAsJson()
     {
         var spec = Python.Spec(@"
 openapi: 3.0.3
@@ -49,6 +49,7 @@ components:
       properties:
         at: {type: string, format: date-time}
         kind: {$ref: '#/components/schemas/Kind'}
+        room-name: {type: string}
 ");
         var output = Python.Generate(spec, options => options.WithFastApiOptions(fastApi => fastApi.WithPydanticModels()));
 
@@ -56,11 +57,11 @@ components:
 from datetime import datetime
 from services.default_service import DefaultService
 from models.event import Event
-asyncio.run(DefaultService('http://api', client).add_events([Event(at=datetime(2026, 1, 2), kind='talk')]))
+asyncio.run(DefaultService('http://api', client).add_events([Event.model_validate({'at': datetime(2026, 1, 2), 'kind': 'talk', 'room-name': 'A'})]))
 print(sent[0].content.decode())
 ");
 
-        Assert.Equal("[{\"at\": \"2026-01-02T00:00:00\", \"kind\": \"talk\"}]\n", result);
+        Assert.Equal("[{\"at\": \"2026-01-02T00:00:00\", \"kind\": \"talk\", \"room-name\": \"A\"}]\n", result);
     }
 
     [Fact]

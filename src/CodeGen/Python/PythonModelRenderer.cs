@@ -257,6 +257,8 @@ namespace CodeGen.Python
             
             // Render property name
             var (propertyName, hadSpecialChars) = ReservedWords.SanitizeName(context.ayj());
+            // A name made valid before it got here still differs from its JSON name, the alias.
+            hadSpecialChars |= context.gdb != null && context.gdb != propertyName;
             
             builder.Append(propertyName);
             builder.Append(": ");
@@ -352,7 +354,7 @@ namespace CodeGen.Python
                 
                 // "..." makes the field required in pydantic; "None" makes it optional.
                 var defaultParam = context.ayl() ? "default=None" : "default=...";
-                builder.Append($" = Field({defaultParam}, alias='{aliasValue}')");
+                builder.Append($" = Field({defaultParam}, alias='{aliasValue.Replace("\\", "\\\\").Replace("'", "\\'")}')");
             }
             else if (context.ayl() && !hasField)
             {
