@@ -16,11 +16,6 @@ internal class TextIndenter : IIndenter
 
     public string IndentString(int level)
     {
-        if (level >= 1)
-        {
-            return new string(' ', level * 4);
-        }
-
         return new string(' ', level * 4);
     }
 
