@@ -8,7 +8,7 @@ using Contracts;
 namespace Attributes
 {
     /// <summary>
-    /// The class a header is rendered for; the renderer reads each value through its short name.
+    /// The class a header is rendered for.
     /// </summary>
     internal class ClassInfo
     {
@@ -26,16 +26,6 @@ namespace Attributes
         /// The name as declared, with type parameters, e.g. "Page[T]".
         /// </summary>
         public string DeclaredName { get; set; }
-
-        public bool awu() => IsInterface;
-
-        public bool aww() => IsEnum;
-
-        public bool awx() => IsAbstract;
-
-        public string awy() => Name;
-
-        public string awz() => DeclaredName;
     }
 
     /// <summary>
@@ -52,14 +42,6 @@ namespace Attributes
         public List<string>? InterfaceNames { get; set; }
 
         public bool IsPartial { get; set; }
-
-        public Type? gda => Type;
-
-        public bool axh() => IsClass;
-
-        public string? axi() => BaseTypeName;
-
-        public List<string>? axj() => InterfaceNames;
     }
 
     /// <summary>
@@ -102,28 +84,6 @@ namespace Attributes
         /// </summary>
         public object? FieldType => Type is ClientGenerator.Models.ResponseTypeInfo { TypeName: null } info ? (object?)info.Model ?? info.ClrType : Type;
 
-        public string? gdb => Alias;
-
-        public FieldConstraints? gdd => Constraints;
-
-        public List<string>? gde => Comments;
-
-        public string ayj() => Name;
-
-        public string? ayk() => TypeName;
-
-        public bool ayl() => IsOptional;
-
-        public bool ayo() => HasDefault;
-
-        public DefaultKind ayp() => DefaultKind;
-
-        public string? ayq() => DefaultValue;
-
-        public List<string>? ayv() => ElementTypeNames;
-
-        public Type? ayw() => CollectionType;
-
         public FieldConstraints GetConstraints() => Constraints ?? new FieldConstraints();
 
         public string GetFieldName() => CodeGen.Support.ReservedWords.SanitizeName(Name).Item1;
@@ -152,10 +112,6 @@ namespace Attributes
         /// True when members carry their names (or strings) as values rather than integers.
         /// </summary>
         public bool IsTransportDataForJsonSerializer { get; set; }
-
-        public List<EnumValueInfo> bbq() => Values;
-
-        public bool bbs() => IsTransportDataForJsonSerializer;
     }
 
     internal class EnumValueInfo
@@ -165,10 +121,6 @@ namespace Attributes
         public object? Value { get; set; }
 
         public bool IsLast { get; set; }
-
-        public string bbw() => Name;
-
-        public object? bbx() => Value;
     }
 
     internal class EnumMemberInfo
@@ -184,11 +136,11 @@ namespace Attributes
             this.isString = isString;
         }
 
-        public string azk() => name;
+        public string GetName() => name;
 
-        public object? azl() => value;
+        public object? GetValue() => value;
 
-        public bool azm() => isString;
+        public bool IsString() => isString;
     }
 
     /// <summary>
@@ -205,11 +157,11 @@ namespace Attributes
             this.arguments = arguments;
         }
 
-        public string? bch() => name;
+        public string? GetName() => name;
 
-        public List<TypeArgumentInfo> bci() => arguments;
+        public List<TypeArgumentInfo> GetArguments() => arguments;
 
-        public bool bcj() => arguments.Count > 0;
+        public bool HasArguments() => arguments.Count > 0;
     }
 
     internal class TypeArgumentInfo
@@ -227,13 +179,13 @@ namespace Attributes
             this.isParameter = isParameter;
         }
 
-        public string bcn() => name;
+        public string GetName() => name;
 
-        public bool bco() => isNamed;
+        public bool IsNamed() => isNamed;
 
-        public List<TypeReferenceInfo> bcp() => references;
+        public List<TypeReferenceInfo> GetReferences() => references;
 
-        public bool bcq() => isParameter;
+        public bool IsParameter() => isParameter;
     }
 
     internal class ValueListInfo
@@ -245,7 +197,7 @@ namespace Attributes
             this.values = values;
         }
 
-        public List<string> azd() => values;
+        public List<string> GetValues() => values;
     }
 
     internal static class TypeNameResolver
@@ -253,7 +205,7 @@ namespace Attributes
         /// <summary>
         /// True for collection types other than string.
         /// </summary>
-        public static bool bbz(Type type)
+        public static bool IsCollectionType(Type type)
         {
             return type != typeof(string) && typeof(IEnumerable).IsAssignableFrom(type);
         }
@@ -262,7 +214,7 @@ namespace Attributes
         /// Writes a collection type from its element type names: dictionaries with the dict brackets,
         /// sets with the set brackets when given, every other collection with the list brackets.
         /// </summary>
-        public static string bbz(Type type, List<string> elementTypeNames, (string, string) listBrackets, (string, string) dictBrackets, (string, string)? setBrackets, string separator)
+        public static string FormatCollectionType(Type type, List<string> elementTypeNames, (string, string) listBrackets, (string, string) dictBrackets, (string, string)? setBrackets, string separator)
         {
             var brackets = typeof(IDictionary).IsAssignableFrom(type) ? dictBrackets
                 : setBrackets.HasValue && type.GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ISet<>)) ? setBrackets.Value

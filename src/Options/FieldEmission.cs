@@ -64,8 +64,6 @@ namespace CodeGen.Emission
 
         public bool Deprecated { get; set; }
 
-        public string? gcx => Description;
-
         public string? GetDescription() => Description;
 
         public int? GetMinLength() => MinLength;

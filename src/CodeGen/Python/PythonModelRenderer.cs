@@ -52,10 +52,10 @@ namespace CodeGen.Python
             sb.Append("class ");
             
             // Check if this is a Generic class
-            var className = context.awz() ?? context.awy();
+            var className = context.DeclaredName ?? context.Name;
             // The unsubstituted name is kept for self-reference detection even when the display
             // name carries a bracketed suffix.
-            this.currentClassName = context.awy();  // Store original class name
+            this.currentClassName = context.Name;  // Store original class name
             // Cleared per class so base lists of a non-generic class never pick up the previous
             // class's type variables.
             this.typeVarNames.Clear();  // Reset TypeVar tracking for new class
@@ -83,9 +83,9 @@ namespace CodeGen.Python
                     if (this.typeVarNames.Any())
                     {
                         this.needsTypeVar = true;
-                        // When awu() is set no Generic import is requested here; RenderBaseList
+                        // When IsInterface is set no Generic import is requested here; RenderBaseList
                         // may still request it for data-model interfaces.
-                        if (!context.awu())
+                        if (!context.IsInterface)
                         {
                             this.needsGeneric = true;  // Need Generic import
                         }
@@ -96,11 +96,11 @@ namespace CodeGen.Python
             sb.Append(className);
             
             // Check for ABC
-            this.isAbstract = context.awx() && !context.awu();
+            this.isAbstract = context.IsAbstract && !context.IsInterface;
             
             // Only enum headers end with a colon here; every other header gets its base list and
             // colon from RenderBaseList.
-            if (!context.awu() && !this.typeVarNames.Any() && context.aww())
+            if (!context.IsInterface && !this.typeVarNames.Any() && context.IsEnum)
             {
                 sb.Append("(Enum)");
                 sb.Append(":");  // Add colon for enum classes without TypeVars
@@ -115,13 +115,13 @@ namespace CodeGen.Python
         /// </summary>
         public string RenderBaseList(TypeDescriptor context)
         {
-            var type = context.gda;
+            var type = context.Type;
             bool isInterface;
             if (type == null)
             {
                 // Without a runtime type the descriptor's own flag decides whether the class is
                 // rendered as an interface.
-                isInterface = !context.axh();
+                isInterface = !context.IsClass;
             }
             else
             {
@@ -134,7 +134,7 @@ namespace CodeGen.Python
                 var baseClasses = new List<string>();
                 
                 // Check if we should use Protocol or BaseModel
-                var isDataModel = this.settings.cqp();
+                var isDataModel = this.settings.IsEnabled;
                 
                 if (!isDataModel)
                 {
@@ -142,15 +142,15 @@ namespace CodeGen.Python
                 }
                 
                 // Add inheritance if specified
-                if (!string.IsNullOrEmpty(context.axi()))
+                if (!string.IsNullOrEmpty(context.BaseTypeName))
                 {
-                    baseClasses.Add(context.axi());
+                    baseClasses.Add(context.BaseTypeName);
                 }
                 
                 // Add implements if any
-                if (context.axj() != null && context.axj().Any())
+                if (context.InterfaceNames != null && context.InterfaceNames.Any())
                 {
-                    baseClasses.AddRange(context.axj());
+                    baseClasses.AddRange(context.InterfaceNames);
                 }
                 
                 // Add BaseModel for data interfaces (IModel pattern)
@@ -199,9 +199,9 @@ namespace CodeGen.Python
                 this.needsAbc = true;
             }
             
-            if (!string.IsNullOrEmpty(context.axi()))
+            if (!string.IsNullOrEmpty(context.BaseTypeName))
             {
-                baseList.Add(context.axi());
+                baseList.Add(context.BaseTypeName);
             }
             else if (hasTypeVars)
             {
@@ -209,9 +209,9 @@ namespace CodeGen.Python
             }
             
             // Add implements if any
-            if (context.axj() != null && context.axj().Any())
+            if (context.InterfaceNames != null && context.InterfaceNames.Any())
             {
-                baseList.AddRange(context.axj());
+                baseList.AddRange(context.InterfaceNames);
             }
             
             if (baseList.Any())
@@ -231,9 +231,9 @@ namespace CodeGen.Python
             var builder = new System.Text.StringBuilder();
             
             // Render property comments
-            if (context.gde != null && context.gde.Any())
+            if (context.Comments != null && context.Comments.Any())
             {
-                foreach (var comment in context.gde)
+                foreach (var comment in context.Comments)
                 {
                     builder.AppendLine(comment);
                 }
@@ -242,9 +242,9 @@ namespace CodeGen.Python
             // Render property description from schema
             string inlineComment = null;
             var hasInlineComment = false;
-            if (context.gdd != null && !string.IsNullOrWhiteSpace(context.gdd.gcx))
+            if (context.Constraints != null && !string.IsNullOrWhiteSpace(context.Constraints.Description))
             {
-                inlineComment = this.commentRenderer.FormatComment(context.gdd.gcx, context.ayj());
+                inlineComment = this.commentRenderer.FormatComment(context.Constraints.Description, context.Name);
                 
                 // Check if it's an inline comment
                 hasInlineComment = inlineComment.StartsWith("  #") && !inlineComment.Contains('\n');
@@ -256,27 +256,27 @@ namespace CodeGen.Python
             }
             
             // Render property name
-            var (propertyName, hadSpecialChars) = ReservedWords.SanitizeName(context.ayj());
+            var (propertyName, hadSpecialChars) = ReservedWords.SanitizeName(context.Name);
             // A name made valid before it got here still differs from its JSON name, the alias.
-            hadSpecialChars |= context.gdb != null && context.gdb != propertyName;
+            hadSpecialChars |= context.Alias != null && context.Alias != propertyName;
             
             builder.Append(propertyName);
             builder.Append(": ");
             
             // Render type
-            var typeName = context.ayk();
+            var typeName = context.TypeName;
 
             // Handle collection type mapping if needed
-            if (context.ayw() != null && context.ayv() != null &&
-                TypeNameResolver.bbz(context.ayw()))
+            if (context.CollectionType != null && context.ElementTypeNames != null &&
+                TypeNameResolver.IsCollectionType(context.CollectionType))
             {
-                typeName = TypeNameResolver.bbz(context.ayw(), context.ayv(),
+                typeName = TypeNameResolver.FormatCollectionType(context.CollectionType, context.ElementTypeNames,
                     ("list[", "]"),
                     ("dict[", "]"),
                     null, ", ");
             }
 
-            if (context.ayl())
+            if (context.IsOptional)
             {
                 this.needsOptional = true;  // Need Optional import
             }
@@ -306,7 +306,7 @@ namespace CodeGen.Python
             
             // Avoids "Optional[Optional[X]]" when the mapped type is already optional.
             bool alreadyOptional = typeName?.StartsWith("Optional[") ?? false;
-            if (context.ayl() && !alreadyOptional)
+            if (context.IsOptional && !alreadyOptional)
             {
                 builder.Append($"Optional[{typeName}]");
             }
@@ -319,20 +319,20 @@ namespace CodeGen.Python
             var hasField = typeName?.Contains("= Field(") ?? false;
             
             // Check if we need alias - Python is case sensitive
-            var camelCaseName = this.settings.cqq() ? this.ToCamelCase(propertyName) : null;
+            var camelCaseName = this.settings.IsStreaming ? this.ToCamelCase(propertyName) : null;
             // True only when camelCasing changes the name, e.g. "next_page" -> "nextPage"; "name"
             // stays unchanged and needs no alias.
-            var hasActualTransformation = this.settings.cqq() && camelCaseName != propertyName;
+            var hasActualTransformation = this.settings.IsStreaming && camelCaseName != propertyName;
             
             // Handle field constraints
-            if (hasField && this.settings.cqp())
+            if (hasField && this.settings.IsEnabled)
             {
                 this.needsField = true;  // Need Field import for constraints
             }
             
             // An alias is only added when no Field call is present, because the type string would
             // otherwise already contain one.
-            if ((hadSpecialChars || hasActualTransformation) && !hasField && this.settings.cqp())
+            if ((hadSpecialChars || hasActualTransformation) && !hasField && this.settings.IsEnabled)
             {
                 this.needsField = true;  // Need Field import
                 if (hasActualTransformation)
@@ -345,7 +345,7 @@ namespace CodeGen.Python
                 {
                     // An explicit alias wins; otherwise the schema name is mapped, e.g.
                     // "odata_nextLink" -> "@odata.nextLink".
-                    aliasValue = context.gdb ?? this.ProcessAliasNaming(context.ayj());
+                    aliasValue = context.Alias ?? this.ProcessAliasNaming(context.Name);
                 }
                 else
                 {
@@ -353,14 +353,14 @@ namespace CodeGen.Python
                 }
                 
                 // "..." makes the field required in pydantic; "None" makes it optional.
-                var defaultParam = context.ayl() ? "default=None" : "default=...";
+                var defaultParam = context.IsOptional ? "default=None" : "default=...";
                 builder.Append($" = Field({defaultParam}, alias='{aliasValue.Replace("\\", "\\\\").Replace("'", "\\'")}')");
             }
-            else if (context.ayl() && !hasField)
+            else if (context.IsOptional && !hasField)
             {
                 builder.Append(" = None");
             }
-            else if (context.ayo())
+            else if (context.HasDefault)
             {
                 // Check for type-specific default values
                 var typeSpecificDefault = !string.IsNullOrEmpty(typeName) 
@@ -372,7 +372,7 @@ namespace CodeGen.Python
                 }
                 else
                 {
-                    switch (context.ayp())
+                    switch (context.DefaultKind)
                     {
                         case DefaultKind.Instance:
                             builder.Append($" = {typeName}()");
@@ -384,7 +384,7 @@ namespace CodeGen.Python
                             builder.Append(" = {}");
                             break;
                         case DefaultKind.Value:
-                            builder.Append($" = {context.ayq()}");
+                            builder.Append($" = {context.DefaultValue}");
                             break;
                     }
                 }
@@ -407,16 +407,16 @@ namespace CodeGen.Python
         public string RenderStringList(ValueListInfo context)
         {
             // An empty list renders as an empty string, not "[]".
-            if (!context.azd().Any())
+            if (!context.GetValues().Any())
             {
                 return string.Empty;
             }
             
             var builder = new System.Text.StringBuilder("[");
-            for (int i = 0; i < context.azd().Count; i++)
+            for (int i = 0; i < context.GetValues().Count; i++)
             {
-                builder.Append(context.azd()[i]);
-                if (i < context.azd().Count - 1)
+                builder.Append(context.GetValues()[i]);
+                if (i < context.GetValues().Count - 1)
                 {
                     builder.Append(", ");
                 }
@@ -429,33 +429,33 @@ namespace CodeGen.Python
         {
             // A non-generic reference renders its bare name, or an empty string when the name is
             // null.
-            if (!reference.bcj())
+            if (!reference.HasArguments())
             {
-                return reference.bch() ?? string.Empty;
+                return reference.GetName() ?? string.Empty;
             }
             
             var builder = new System.Text.StringBuilder();
-            builder.Append(reference.bch());
+            builder.Append(reference.GetName());
             builder.Append("[");
-            for (int i = 0; i < reference.bci().Count; i++)
+            for (int i = 0; i < reference.GetArguments().Count; i++)
             {
-                TypeArgumentInfo argument = reference.bci()[i];
-                if (argument.bco() && argument.bcq())
+                TypeArgumentInfo argument = reference.GetArguments()[i];
+                if (argument.IsNamed() && argument.IsParameter())
                 {
-                    builder.Append(argument.bcn());
+                    builder.Append(argument.GetName());
                 }
-                else if (argument != null && argument.bco() && !argument.bcq())
+                else if (argument != null && argument.IsNamed() && !argument.IsParameter())
                 {
-                    builder.Append(argument.bcn());
+                    builder.Append(argument.GetName());
                 }
                 else
                 {
                     // A nested reference renders recursively, but only its first entry; with none
                     // the argument name is used.
-                    builder.Append(argument.bcp().Count > 0 ? this.RenderTypeReference(argument.bcp()[0]) : argument.bcn());
+                    builder.Append(argument.GetReferences().Count > 0 ? this.RenderTypeReference(argument.GetReferences()[0]) : argument.GetName());
                 }
                 
-                if (i < reference.bci().Count - 1)
+                if (i < reference.GetArguments().Count - 1)
                 {
                     builder.Append(", ");
                 }
@@ -466,13 +466,13 @@ namespace CodeGen.Python
         
         public string RenderEnumMember(EnumMemberInfo member)
         {
-            var name = this.AvoidReservedWords(member.azk());
+            var name = this.AvoidReservedWords(member.GetName());
             
             string enumValue;
-            if (member.azm())
+            if (member.IsString())
             {
                 // String enum - wrap in quotes
-                var strValue = member.azl()?.ToString() ?? member.azk();
+                var strValue = member.GetValue()?.ToString() ?? member.GetName();
                 // Values are quoted without escaping, so a value containing a double quote
                 // produces invalid output.
                 enumValue = $"\"{strValue}\"";
@@ -480,7 +480,7 @@ namespace CodeGen.Python
             else
             {
                 // Integer enum
-                enumValue = member.azl()?.ToString() ?? "0";
+                enumValue = member.GetValue()?.ToString() ?? "0";
             }
             
             return $"{name} = {enumValue}";
@@ -494,7 +494,7 @@ namespace CodeGen.Python
             builder.AppendLine();
             
             // Python needs a statement in a class body, so an enum without members gets "pass".
-            if (context.bbq() == null || context.bbq().Count == 0)
+            if (context.Values == null || context.Values.Count == 0)
             {
                 builder.Append(indent);
                 builder.AppendLine("pass");
@@ -502,23 +502,23 @@ namespace CodeGen.Python
             }
             
             // Render enum members
-            for (int i = 0; i < context.bbq().Count; i++)
+            for (int i = 0; i < context.Values.Count; i++)
             {
-                EnumValueInfo value = context.bbq()[i];
-                var name = this.AvoidReservedWords(value.bbw());
+                EnumValueInfo value = context.Values[i];
+                var name = this.AvoidReservedWords(value.Name);
                 
                 // Generate value based on IsStringEnum
                 string enumValue;
-                if (context.bbs())
+                if (context.IsTransportDataForJsonSerializer)
                 {
                     // String enum - wrap in quotes
-                    var strValue = value.bbx()?.ToString() ?? value.bbw();
+                    var strValue = value.Value?.ToString() ?? value.Name;
                     enumValue = $"\"{strValue}\"";
                 }
                 else
                 {
                     // Integer enum
-                    enumValue = value.bbx()?.ToString() ?? "0";
+                    enumValue = value.Value?.ToString() ?? "0";
                 }
                 
                 builder.Append(indent);
@@ -540,7 +540,7 @@ namespace CodeGen.Python
         {
             // populate_by_name lets callers use the Python names alongside the camelCase aliases
             // written by RenderFieldLine.
-            if (this.settings.cqq() && this.settings.cqp())
+            if (this.settings.IsStreaming && this.settings.IsEnabled)
             {
                 this.needsConfigDict = true;
                 return "\n" + this.RenderIndent(1) + "model_config = ConfigDict(populate_by_name=True)";
@@ -562,7 +562,7 @@ namespace CodeGen.Python
         {
             var lines = new List<string>();
             
-            if (context.aww())
+            if (context.IsEnum)
             {
                 lines.Add("from enum import Enum");
             }
@@ -607,7 +607,7 @@ namespace CodeGen.Python
                 return null;
             
             // For optional types, always use None as default
-            if (context.ayl())
+            if (context.IsOptional)
                 return "None";
             
             // Python primitive defaults

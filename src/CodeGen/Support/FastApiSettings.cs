@@ -15,10 +15,6 @@ internal class FastApiSettings
 
     public bool IsStreaming { get; set; }
 
-    public bool cqp() => IsEnabled;
-
-    public bool cqq() => IsStreaming;
-
     /// <summary>
     /// Field constraints are written for Pydantic models only.
     /// </summary>
