@@ -29,7 +29,7 @@ namespace CodeGen.Models
 
         public string Name { get; }
 
-        protected abstract T __nabfbd10daf8965c8860b3582(List<e.FieldSpec> fields, List<d.DocumentSpec> documents, string name);
+        protected abstract T CreateModel(List<e.FieldSpec> fields, List<d.DocumentSpec> documents, string name);
 
         public T AddModel(string typeName, out ServiceReference reference)
         {

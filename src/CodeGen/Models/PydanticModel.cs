@@ -17,7 +17,7 @@ namespace CodeGen.Models
         /// <summary>
         /// Factory used by the base class so that derived models keep the PydanticModel type.
         /// </summary>
-        protected override IGeneratorHost __nabfbd10daf8965c8860b3582(List<e.FieldSpec> fields, List<d.DocumentSpec> documents, string name)
+        protected override IGeneratorHost CreateModel(List<e.FieldSpec> fields, List<d.DocumentSpec> documents, string name)
         {
             return new PydanticModel(fields, documents, name);
         }

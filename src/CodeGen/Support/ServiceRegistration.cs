@@ -8,28 +8,28 @@ namespace CodeGen.Support
     
     internal static class ServiceRegistration
     {
-        public static void RegisterServices(SimpleServiceProvider.ServiceProvider cqm)
+        public static void RegisterServices(SimpleServiceProvider.ServiceProvider services)
         {
-            RegisterServicesWithOptions(cqm, null);
+            RegisterServicesWithOptions(services, null);
         }
         
         /// <summary>
         /// A null options bag is replaced by defaults, so OptionsBag always resolves to an
         /// instance.
         /// </summary>
-        public static void RegisterServicesWithOptions(SimpleServiceProvider.ServiceProvider cqm, OptionsBag options)
+        public static void RegisterServicesWithOptions(SimpleServiceProvider.ServiceProvider services, OptionsBag options)
         {
-            cqm.Add<OptionsBag>(a => options ?? new OptionsBag());
-            cqm.Add<IFieldTypeRenderer, FieldTypeRenderer>();
-            cqm.Add<IClassRenderer, ClassRenderer>();
-            cqm.Add<IEnumRenderer, EnumRenderer>();
-            cqm.Add<IRenderPipeline, RenderPipeline>();
-            cqm.Add<IDecoratorScanner, DecoratorScanner>();
-            cqm.Add<IImportCollector, ImportCollector2>();
-            cqm.Add<IConfigSource, ConfigSource>();
+            services.Add<OptionsBag>(a => options ?? new OptionsBag());
+            services.Add<IFieldTypeRenderer, FieldTypeRenderer>();
+            services.Add<IClassRenderer, ClassRenderer>();
+            services.Add<IEnumRenderer, EnumRenderer>();
+            services.Add<IRenderPipeline, RenderPipeline>();
+            services.Add<IDecoratorScanner, DecoratorScanner>();
+            services.Add<IImportCollector, ImportCollector2>();
+            services.Add<IConfigSource, ConfigSource>();
             // Validators run in list order, so required and type checks come before ranges,
             // defaults and aliases.
-            cqm.Add<IModelContext>(a => new ValidatorSet(
+            services.Add<IModelContext>(a => new ValidatorSet(
                 new List<IValidator>
                 {
                     new RequiredValidator(),
@@ -41,34 +41,34 @@ namespace CodeGen.Support
                     new AliasValidator(),
                     new DescriptionValidator()
                 }));
-            cqm.Add<IStringFormatter, StringFormatter>();
-            cqm.Add<IIdentifierSanitizer, IdentifierSanitizer>();
-            cqm.Add<IFieldNameResolver, FieldNameResolver>();
-            cqm.Add<IAnnotationBuilder, AnnotationBuilder>();
-            cqm.Add<ITypeAliasResolver, TypeAliasResolver>();
-            cqm.Add<IDefaultValueProvider, DefaultValueProvider>();
+            services.Add<IStringFormatter, StringFormatter>();
+            services.Add<IIdentifierSanitizer, IdentifierSanitizer>();
+            services.Add<IFieldNameResolver, FieldNameResolver>();
+            services.Add<IAnnotationBuilder, AnnotationBuilder>();
+            services.Add<ITypeAliasResolver, TypeAliasResolver>();
+            services.Add<IDefaultValueProvider, DefaultValueProvider>();
             // These factories are wired by hand because each needs services resolved from the
             // provider; their order here follows their dependencies.
-            cqm.Add<IDefaultValueResolver>(a => new DefaultValueRenderer(a.Get<IConfigSource>(), a.Get<IDefaultValueProvider>()));
-            cqm.Add<IAliasResolver>(a => new ConstraintRenderer(a.Get<IConfigSource>(), a.Get<IDefaultValueResolver>()));
-            cqm.Add<IAnnotationSource>(a => new ValueRenderer(a.Get<IDefaultValueResolver>()));
-            cqm.Add<IAnnotationResolver, AnnotationResolver>();
-            cqm.Add<IFieldRenderer>(a => new FieldRenderer(a.Get<IConfigSource>(), a.Get<IAliasResolver>(), a.Get<IAnnotationSource>(), a.Get<IAnnotationResolver>()));
-            cqm.Add<IModelBuilder, ModelBuilder>();
-            cqm.Add<IValidatorRule, ValidatorRule>();
-            cqm.Add<IUnionRenderer, UnionRenderer>();
-            cqm.Add<IPathResolver, PathResolver>();
-            cqm.Add<ITypeAliasProvider, TypeAliasProvider>();
-            cqm.Add<IRefResolver, RefResolver>();
-            cqm.Add<IImportResolver, ImportResolver2>();
-            cqm.Add<IClassHeaderRenderer, ClassHeaderRenderer>();
-            cqm.Add<IModelValidator, ModelValidator>();
-            cqm.Add<ITypeVarCollector, TypeVarCollector>();
-            cqm.Add<IDocstringFormatter, DocstringFormatter2>();
-            cqm.Add<IModelConfigRenderer, ModelConfigRenderer>();
+            services.Add<IDefaultValueResolver>(a => new DefaultValueRenderer(a.Get<IConfigSource>(), a.Get<IDefaultValueProvider>()));
+            services.Add<IAliasResolver>(a => new ConstraintRenderer(a.Get<IConfigSource>(), a.Get<IDefaultValueResolver>()));
+            services.Add<IAnnotationSource>(a => new ValueRenderer(a.Get<IDefaultValueResolver>()));
+            services.Add<IAnnotationResolver, AnnotationResolver>();
+            services.Add<IFieldRenderer>(a => new FieldRenderer(a.Get<IConfigSource>(), a.Get<IAliasResolver>(), a.Get<IAnnotationSource>(), a.Get<IAnnotationResolver>()));
+            services.Add<IModelBuilder, ModelBuilder>();
+            services.Add<IValidatorRule, ValidatorRule>();
+            services.Add<IUnionRenderer, UnionRenderer>();
+            services.Add<IPathResolver, PathResolver>();
+            services.Add<ITypeAliasProvider, TypeAliasProvider>();
+            services.Add<IRefResolver, RefResolver>();
+            services.Add<IImportResolver, ImportResolver2>();
+            services.Add<IClassHeaderRenderer, ClassHeaderRenderer>();
+            services.Add<IModelValidator, ModelValidator>();
+            services.Add<ITypeVarCollector, TypeVarCollector>();
+            services.Add<IDocstringFormatter, DocstringFormatter2>();
+            services.Add<IModelConfigRenderer, ModelConfigRenderer>();
             // The extra-fields part is listed before the field part, and both share the same
             // context, config and enum renderer.
-            cqm.Add<IModelAssembler>(a =>
+            services.Add<IModelAssembler>(a =>
             {
                 var context = a.Get<IModelContext>();
                 var config = a.Get<IConfigSource>();
@@ -81,12 +81,12 @@ namespace CodeGen.Support
                 var steps = new AssemblerSteps(context, parts);
                 return new ModelAssembler(context, steps);
             });
-            cqm.Add<IEnumValidator, EnumValidator>();
-            cqm.Add<IModelNamer, ModelNamer>();
-            cqm.Add<IStringFieldRenderer, StringFieldRenderer>();
-            cqm.Add<IRootModelRenderer, RootModelRenderer>();
-            cqm.Add<IFieldCollector, FieldCollector>();
-            cqm.Add<IUnionCollector, UnionCollector>();
+            services.Add<IEnumValidator, EnumValidator>();
+            services.Add<IModelNamer, ModelNamer>();
+            services.Add<IStringFieldRenderer, StringFieldRenderer>();
+            services.Add<IRootModelRenderer, RootModelRenderer>();
+            services.Add<IFieldCollector, FieldCollector>();
+            services.Add<IUnionCollector, UnionCollector>();
         }
     }
 }
