@@ -155,7 +155,7 @@ namespace Adapters
         /// </summary>
         private string FieldName(string jsonName)
         {
-            var name = fastApiOptions.IsStreaming ? snakeCaseConverter.ToSnakeCase(jsonName) : jsonName;
+            var name = fastApiOptions.CamelCaseAliases ? snakeCaseConverter.ToSnakeCase(jsonName) : jsonName;
             return openApiOptions.StandardizeInvalidPropertyNames ? TextUtils.CleanIdentifier(TextUtils.CleanIdentifier(name, "_")) : name;
         }
 

@@ -68,7 +68,7 @@ namespace ClientGenerator
         private string WriteRetryHelpers<T>(T template, ClientSettings model) where T : ICodeWriter<T>
         {
             var helper = _helperMethodGenerator.WriteExecuteWithRetry(model);
-            if (string.IsNullOrEmpty(helper) || !model.AllowBody || !model.IsAsync)
+            if (string.IsNullOrEmpty(helper) || !model.SyncMethods || !model.IsAsync)
             {
                 return helper;
             }

@@ -90,7 +90,7 @@ namespace ClientGenerator
             var httpClientType = model.IsAsync ? "AsyncClient" : "Client";
 
             var httpImports = new List<string> { httpClientType, "HTTPStatusError" };
-            if (model.RequestKind?.UseTimeout ?? false)
+            if (model.Timeouts?.UseTimeout ?? false)
             {
                 httpImports.Add("Timeout");
             }
@@ -117,9 +117,9 @@ namespace ClientGenerator
 
             // A caller-supplied client is used as is; the configured timeout applies only to the
             // client created here when none is passed.
-            if (model.RequestKind?.UseTimeout ?? false)
+            if (model.Timeouts?.UseTimeout ?? false)
             {
-                var timeoutParam = _constructorGenerator.FormatTimeout(model.RequestKind!);
+                var timeoutParam = _constructorGenerator.FormatTimeout(model.Timeouts!);
                 sb.AppendLine($"        timeout = {timeoutParam}");
                 sb.AppendLine($"        self.client: {httpClientType} = client or {httpClientType}(timeout=timeout)");
             }
@@ -188,7 +188,7 @@ namespace ClientGenerator
             {
                 httpImports.Add("AsyncClient");
             }
-            if (model.AllowBody)
+            if (model.SyncMethods)
             {
                 httpImports.Add("Client");
             }
@@ -200,11 +200,11 @@ namespace ClientGenerator
             }
             // Both sync and async clients are in use here, so asyncio is imported for the sync
             // wrappers.
-            if (model.AllowBody && model.IsAsync)
+            if (model.SyncMethods && model.IsAsync)
             {
                 template.AddImport("import asyncio");
             }
-            if (model.RequestKind?.UseTimeout ?? false)
+            if (model.Timeouts?.UseTimeout ?? false)
             {
                 httpImports.Add("Timeout");
             }
@@ -228,11 +228,11 @@ namespace ClientGenerator
             }
             // This condition mirrors ImportResolver.NeedsOsImport; the two must stay in step or
             // the os import drifts from what the emitted code uses.
-            if (!string.IsNullOrEmpty(model.Endpoint) || !string.IsNullOrEmpty(model.ModuleName) || !string.IsNullOrEmpty(model.ReturnType) || model.HeaderOverrides != null && model.HeaderOverrides.Count > 0)
+            if (!string.IsNullOrEmpty(model.BaseUrlEnvVar) || !string.IsNullOrEmpty(model.BearerTokenEnvVar) || !string.IsNullOrEmpty(model.UsernameEnvVar) || model.HeaderOverrides != null && model.HeaderOverrides.Count > 0)
             {
                 template.AddImport("import os");
             }
-            if (!string.IsNullOrEmpty(model.ReturnType))
+            if (!string.IsNullOrEmpty(model.UsernameEnvVar))
             {
                 template.AddImport("import base64");
             }
@@ -242,13 +242,13 @@ namespace ClientGenerator
                 template.AddImport("import random");
             }
 
-            // The endpoint constant is written before the class so the constructor can refer to
+            // The base URL function is written before the class so the constructor can refer to
             // it.
-            if (!string.IsNullOrEmpty(model.Endpoint))
+            if (!string.IsNullOrEmpty(model.BaseUrlEnvVar))
             {
-                var endpointCode = _constructorGenerator.BuildBaseUrlFromEnvFunction(model.Endpoint);
-                if (!string.IsNullOrEmpty(endpointCode))
-                    template.AppendLine(endpointCode);
+                var baseUrlFunction = _constructorGenerator.BuildBaseUrlFromEnvFunction(model.BaseUrlEnvVar);
+                if (!string.IsNullOrEmpty(baseUrlFunction))
+                    template.AppendLine(baseUrlFunction);
             }
 
             // Backslashes become forward slashes so the docstring shows a URL-style path on every
@@ -291,7 +291,7 @@ namespace ClientGenerator
             {
                 httpImports.Add("AsyncClient");
             }
-            if (model.AllowBody)
+            if (model.SyncMethods)
             {
                 httpImports.Add("Client");
             }
@@ -299,7 +299,7 @@ namespace ClientGenerator
             {
                 httpImports.Add("AsyncClient");
             }
-            if (model.AllowBody && model.IsAsync)
+            if (model.SyncMethods && model.IsAsync)
             {
                 template.AddImport("import asyncio");
             }
@@ -318,11 +318,11 @@ namespace ClientGenerator
             {
                 template.AddImport("import dataclasses");
             }
-            if (!string.IsNullOrEmpty(model.Endpoint) || !string.IsNullOrEmpty(model.ModuleName) || !string.IsNullOrEmpty(model.ReturnType) || model.HeaderOverrides != null && model.HeaderOverrides.Count > 0)
+            if (!string.IsNullOrEmpty(model.BaseUrlEnvVar) || !string.IsNullOrEmpty(model.BearerTokenEnvVar) || !string.IsNullOrEmpty(model.UsernameEnvVar) || model.HeaderOverrides != null && model.HeaderOverrides.Count > 0)
             {
                 template.AddImport("import os");
             }
-            if (!string.IsNullOrEmpty(model.ReturnType))
+            if (!string.IsNullOrEmpty(model.UsernameEnvVar))
             {
                 template.AddImport("import base64");
             }
@@ -366,7 +366,7 @@ namespace ClientGenerator
 
             // Sync variants come after all primary methods, so each class lists its primary
             // methods first and the variants after.
-            if (model.AllowBody)
+            if (model.SyncMethods)
             {
                 foreach (var op in operationList)
                 {
@@ -387,7 +387,7 @@ namespace ClientGenerator
                 RenderMethod(template, op, model, context, isSync, uniqueMethodName);
             }
 
-            if (model.AllowBody)
+            if (model.SyncMethods)
             {
                 foreach (var op in operationList)
                 {

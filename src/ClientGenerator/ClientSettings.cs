@@ -19,20 +19,20 @@ internal class ClientSettings : GeneratorOptions
     /// </summary>
     public bool IsAsync { get; set; } = true;
 
-    public bool AllowBody { get; set; }
+    public bool SyncMethods { get; set; }
 
     public ClientMode Mode { get; set; }
 
-    public string? Endpoint { get; set; }
+    public string? BaseUrlEnvVar { get; set; }
 
-    public TimeoutSettings RequestKind { get; set; }
+    public TimeoutSettings Timeouts { get; set; }
 
     /// <summary>
     /// When null, WriteExecuteRequest emits no _execute_request helper at all.
     /// </summary>
     public ErrorHandlingPolicy? ErrorHandlers { get; set; }
 
-    public string? ModuleName { get; set; }
+    public string? BearerTokenEnvVar { get; set; }
 
     public string AuthHeaderName { get; set; } = "Authorization";
 
@@ -41,11 +41,11 @@ internal class ClientSettings : GeneratorOptions
     /// </summary>
     public RetryConfig? RetryPolicy { get; set; }
 
-    public string? ReturnType { get; set; }
+    public string? UsernameEnvVar { get; set; }
 
-    public string? Prefix { get; set; }
+    public string? PasswordEnvVar { get; set; }
 
-    public bool IsStreaming { get; set; }
+    public bool CamelCaseAliases { get; set; }
 
     public Dictionary<string, string>? HeaderOverrides { get; set; }
 

@@ -20,7 +20,7 @@ namespace ClientGenerator
             var httpClientType = model.IsAsync ? "AsyncClient" : "Client";
             imports.Add(httpClientType);
 
-            if (model.AllowBody && model.IsAsync)
+            if (model.SyncMethods && model.IsAsync)
             {
                 imports.Add("Client");
             }
@@ -34,7 +34,7 @@ namespace ClientGenerator
             {
                 imports.Add("Response");
             }
-            if (model.RequestKind?.UseTimeout ?? false)
+            if (model.Timeouts?.UseTimeout ?? false)
             {
                 imports.Add("Timeout");
             }
@@ -73,12 +73,12 @@ namespace ClientGenerator
 
         public bool NeedsOsImport(ClientSettings model)
         {
-            return !string.IsNullOrEmpty(model.Endpoint) || !string.IsNullOrEmpty(model.ModuleName) || !string.IsNullOrEmpty(model.ReturnType) || model.HeaderOverrides != null && model.HeaderOverrides.Count > 0;
+            return !string.IsNullOrEmpty(model.BaseUrlEnvVar) || !string.IsNullOrEmpty(model.BearerTokenEnvVar) || !string.IsNullOrEmpty(model.UsernameEnvVar) || model.HeaderOverrides != null && model.HeaderOverrides.Count > 0;
         }
 
         public bool NeedsBase64Import(ClientSettings model)
         {
-            return !string.IsNullOrEmpty(model.ReturnType);
+            return !string.IsNullOrEmpty(model.UsernameEnvVar);
         }
 
         public IReadOnlyList<string> GetAsyncImports(ClientSettings model)

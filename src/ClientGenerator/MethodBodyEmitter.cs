@@ -192,7 +192,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             .Where(p => p.Location == ParameterLocation.Header)
             .ToList();
 
-        var hasAuthHeaders = !string.IsNullOrEmpty(options.ModuleName) || !string.IsNullOrEmpty(options.ReturnType) || options.HeaderOverrides != null && options.HeaderOverrides.Count > 0;
+        var hasAuthHeaders = !string.IsNullOrEmpty(options.BearerTokenEnvVar) || !string.IsNullOrEmpty(options.UsernameEnvVar) || options.HeaderOverrides != null && options.HeaderOverrides.Count > 0;
 
         var hasParameterHeaderParams = parameterHeaderParams != null && parameterHeaderParams.Any();
 

@@ -23,7 +23,7 @@ internal class PythonClientGenerator : IClientCodeGenerator {
         string clientType = options.IsAsync ? "AsyncClient" : "Client";
         List<string> parameters = ["self"];
         // base_url - made optional if env var is configured
-        if (!string.IsNullOrEmpty(options.Endpoint)) {
+        if (!string.IsNullOrEmpty(options.BaseUrlEnvVar)) {
             // Optional parameters must follow the required ones in Python, so base_url is always
             // added first, right after self.
             parameters.Add("base_url: Optional[str] = None");
@@ -31,17 +31,17 @@ internal class PythonClientGenerator : IClientCodeGenerator {
             parameters.Add("base_url: str");
         }
         // auth_token support
-        if (!string.IsNullOrEmpty(options.ModuleName)) {
+        if (!string.IsNullOrEmpty(options.BearerTokenEnvVar)) {
             parameters.Add("auth_token: Optional[str] = None");
         }
         // username/password support
-        if (!string.IsNullOrEmpty(options.ReturnType)) {
+        if (!string.IsNullOrEmpty(options.UsernameEnvVar)) {
             parameters.Add("username: Optional[str] = None");
             parameters.Add("password: Optional[str] = None");
         }
         parameters.Add($"client: Optional[{clientType}] = None");
         // sync_client for async clients that need sync support
-        if (includeSyncClient && options.AllowBody && options.IsAsync) {
+        if (includeSyncClient && options.SyncMethods && options.IsAsync) {
             parameters.Add("sync_client: Optional[Client] = None");
         }
         return parameters;
@@ -54,7 +54,7 @@ internal class PythonClientGenerator : IClientCodeGenerator {
         string clientType = options.IsAsync ? "AsyncClient" : "Client";
         StringBuilder lines = new StringBuilder();
         // Base URL
-        if (!string.IsNullOrEmpty(options.Endpoint)) {
+        if (!string.IsNullOrEmpty(options.BaseUrlEnvVar)) {
             // Relies on a module-level _get_base_url_from_env, which BuildBaseUrlFromEnvFunction
             // produces for the same variable name.
             lines.AppendLine("        self.base_url = base_url or _get_base_url_from_env()");
@@ -62,27 +62,27 @@ internal class PythonClientGenerator : IClientCodeGenerator {
             lines.AppendLine("        self.base_url = base_url");
         }
         // Auth token
-        if (!string.IsNullOrEmpty(options.ModuleName)) {
-            lines.AppendLine($"        self.auth_token = auth_token or os.getenv(\"{options.ModuleName}\")");
+        if (!string.IsNullOrEmpty(options.BearerTokenEnvVar)) {
+            lines.AppendLine($"        self.auth_token = auth_token or os.getenv(\"{options.BearerTokenEnvVar}\")");
         }
         // Username/password
-        if (!string.IsNullOrEmpty(options.ReturnType)) {
-            lines.AppendLine($"        self.username = username or os.getenv(\"{options.ReturnType}\")");
-            // The password variable comes from Prefix, although ReturnType alone decides whether
+        if (!string.IsNullOrEmpty(options.UsernameEnvVar)) {
+            lines.AppendLine($"        self.username = username or os.getenv(\"{options.UsernameEnvVar}\")");
+            // The password variable comes from PasswordEnvVar, although UsernameEnvVar alone decides whether
             // these lines are emitted.
-            lines.AppendLine($"        self.password = password or os.getenv(\"{options.Prefix}\")");
+            lines.AppendLine($"        self.password = password or os.getenv(\"{options.PasswordEnvVar}\")");
         }
         // Client/timeout
-        if (options.RequestKind?.IsConfigured() ?? false) {
-            string timeoutCode = FormatTimeout(options.RequestKind!);
+        if (options.Timeouts?.IsConfigured() ?? false) {
+            string timeoutCode = FormatTimeout(options.Timeouts!);
             lines.AppendLine($"        timeout = {timeoutCode}");
             lines.AppendLine($"        self.client: {clientType} = client or {clientType}(timeout=timeout)");
-            if (options.AllowBody && options.IsAsync) {
+            if (options.SyncMethods && options.IsAsync) {
                 lines.AppendLine("        self.sync_client: Client = sync_client or Client(timeout=timeout)");
             }
         } else {
             lines.AppendLine($"        self.client: {clientType} = client or {clientType}()");
-            if (options.AllowBody && options.IsAsync) {
+            if (options.SyncMethods && options.IsAsync) {
                 lines.AppendLine("        self.sync_client: Client = sync_client or Client()");
             }
         }
@@ -96,29 +96,29 @@ internal class PythonClientGenerator : IClientCodeGenerator {
     public string BuildSuperInitBody(ClientSettings options) {
         StringBuilder lines = new StringBuilder();
         // Base URL
-        if (!string.IsNullOrEmpty(options.Endpoint)) {
+        if (!string.IsNullOrEmpty(options.BaseUrlEnvVar)) {
             // The URL is resolved here before super().__init__ so the base class never receives
             // None when only the environment variable supplies it.
             lines.AppendLine("        # Resolve base URL from env var if not provided");
             lines.AppendLine("        if base_url is None:");
-            lines.AppendLine($"            env_base_url = os.getenv(\"{options.Endpoint}\")");
+            lines.AppendLine($"            env_base_url = os.getenv(\"{options.BaseUrlEnvVar}\")");
             lines.AppendLine("            if not env_base_url:");
-            lines.AppendLine($"                raise ValueError(\"Environment variable '{options.Endpoint}' is not set and base_url not provided\")");
+            lines.AppendLine($"                raise ValueError(\"Environment variable '{options.BaseUrlEnvVar}' is not set and base_url not provided\")");
             lines.AppendLine("            base_url = env_base_url");
         }
         // Auth token
-        if (!string.IsNullOrEmpty(options.ModuleName)) {
-            lines.AppendLine($"        self.auth_token = auth_token or os.getenv(\"{options.ModuleName}\")");
+        if (!string.IsNullOrEmpty(options.BearerTokenEnvVar)) {
+            lines.AppendLine($"        self.auth_token = auth_token or os.getenv(\"{options.BearerTokenEnvVar}\")");
         }
         // Username/password
-        if (!string.IsNullOrEmpty(options.ReturnType)) {
-            lines.AppendLine($"        self.username = username or os.getenv(\"{options.ReturnType}\")");
-            lines.AppendLine($"        self.password = password or os.getenv(\"{options.Prefix}\")");
+        if (!string.IsNullOrEmpty(options.UsernameEnvVar)) {
+            lines.AppendLine($"        self.username = username or os.getenv(\"{options.UsernameEnvVar}\")");
+            lines.AppendLine($"        self.password = password or os.getenv(\"{options.PasswordEnvVar}\")");
         }
         // Call super
         lines.AppendLine("        super().__init__(base_url, client)");
         // sync_client for async clients
-        if (options.AllowBody && options.IsAsync) {
+        if (options.SyncMethods && options.IsAsync) {
             lines.AppendLine("        self.sync_client: Client = sync_client or Client()");
         }
         return lines.ToString().TrimEnd();
@@ -175,7 +175,7 @@ internal class PythonClientGenerator : IClientCodeGenerator {
     /// </summary>
     public string BuildAuthHeadersMethod(ClientSettings options) {
         // Check if we have any auth or headers to include
-        bool hasAuth = !string.IsNullOrEmpty(options.ModuleName) || !string.IsNullOrEmpty(options.ReturnType);
+        bool hasAuth = !string.IsNullOrEmpty(options.BearerTokenEnvVar) || !string.IsNullOrEmpty(options.UsernameEnvVar);
         // A non-null but empty override map counts as having no headers.
         bool hasHeaders = options.HeaderOverrides != null && options.HeaderOverrides.Count > 0;
         // With neither auth nor headers, no _get_auth_headers method is generated at all.
@@ -187,7 +187,7 @@ internal class PythonClientGenerator : IClientCodeGenerator {
         lines.AppendLine("        \"\"\"Get authentication and custom headers.\"\"\"");
         lines.AppendLine("        headers: dict[str, str] = {}");
         // Auth token
-        if (!string.IsNullOrEmpty(options.ModuleName)) {
+        if (!string.IsNullOrEmpty(options.BearerTokenEnvVar)) {
             lines.AppendLine("        if self.auth_token:");
             // Only the exact header name "Authorization" gets the "Bearer " prefix; any other
             // header name, including one that differs only in case, receives the raw token.
@@ -198,7 +198,7 @@ internal class PythonClientGenerator : IClientCodeGenerator {
             }
         }
         // Username/password
-        else if (!string.IsNullOrEmpty(options.ReturnType)) {
+        else if (!string.IsNullOrEmpty(options.UsernameEnvVar)) {
             lines.AppendLine("        if self.username and self.password:");
             lines.AppendLine("            credentials = f\"{self.username}:{self.password}\"");
             lines.AppendLine("            encoded = base64.b64encode(credentials.encode()).decode()");

@@ -41,7 +41,7 @@ internal class PythonOptionsBuilder(ClientSettings options) : IPythonOptionsBuil
     {
         // Replaces the whole timeout object, so any per-phase timeouts set earlier are dropped
         // rather than merged.
-        _options.RequestKind = new TimeoutSettings { Timeout = seconds };
+        _options.Timeouts = new TimeoutSettings { Timeout = seconds };
         return this;
     }
 
@@ -49,7 +49,7 @@ internal class PythonOptionsBuilder(ClientSettings options) : IPythonOptionsBuil
     {
         // Phases left out stay null, and a single overall timeout set earlier is discarded with
         // the old object.
-        _options.RequestKind = new TimeoutSettings
+        _options.Timeouts = new TimeoutSettings
         { 
             ConnectTimeout = connect, 
             ReadTimeout = read,
@@ -79,27 +79,27 @@ internal class PythonOptionsBuilder(ClientSettings options) : IPythonOptionsBuil
 
     public IPythonOptionsBuilder WithBaseUrlEnvVar(string envVarName = "API_BASE_URL")
     {
-        _options.Endpoint = envVarName;
+        _options.BaseUrlEnvVar = envVarName;
         return this;
     }
 
     public IPythonOptionsBuilder WithBearerAuth(string envVarName = "API_TOKEN")
     {
-        _options.ModuleName = envVarName;
+        _options.BearerTokenEnvVar = envVarName;
         return this;
     }
 
-    public IPythonOptionsBuilder WithBearerAuth(string envVarName, string tokenFormat)
+    public IPythonOptionsBuilder WithBearerAuth(string envVarName, string headerName)
     {
-        _options.ModuleName = envVarName;
-        _options.AuthHeaderName = tokenFormat;
+        _options.BearerTokenEnvVar = envVarName;
+        _options.AuthHeaderName = headerName;
         return this;
     }
 
     public IPythonOptionsBuilder WithBasicAuth(string usernameEnvVar = "API_USERNAME", string passwordEnvVar = "API_PASSWORD")
     {
-        _options.ReturnType = usernameEnvVar;
-        _options.Prefix = passwordEnvVar;
+        _options.UsernameEnvVar = usernameEnvVar;
+        _options.PasswordEnvVar = passwordEnvVar;
         return this;
     }
 
@@ -131,13 +131,13 @@ internal class PythonOptionsBuilder(ClientSettings options) : IPythonOptionsBuil
 
     public IPythonOptionsBuilder WithSyncMethods()
     {
-        _options.AllowBody = true;
+        _options.SyncMethods = true;
         return this;
     }
 
     public IPythonOptionsBuilder WithCamelCaseAliases()
     {
-        _options.IsStreaming = true;
+        _options.CamelCaseAliases = true;
         return this;
     }
 

@@ -9,7 +9,7 @@ namespace ClientGenerator.Core;
 internal class GeneratorOptions
 {
     /// <summary>
-    /// Defaults apply until a setter runs: six-letter base URL name, documentation off, threshold
+    /// Defaults apply until a setter runs: base URL name "BASE_URL", documentation off, threshold
     /// 4, sync methods off, service name "service".
     /// </summary>
     private string _baseUrl = "BASE_URL";

@@ -134,7 +134,7 @@ namespace CodeGen.Python
                 var baseClasses = new List<string>();
                 
                 // Check if we should use Protocol or BaseModel
-                var isDataModel = this.settings.IsEnabled;
+                var isDataModel = this.settings.PydanticModels;
                 
                 if (!isDataModel)
                 {
@@ -319,20 +319,20 @@ namespace CodeGen.Python
             var hasField = typeName?.Contains("= Field(") ?? false;
             
             // Check if we need alias - Python is case sensitive
-            var camelCaseName = this.settings.IsStreaming ? this.ToCamelCase(propertyName) : null;
+            var camelCaseName = this.settings.CamelCaseAliases ? this.ToCamelCase(propertyName) : null;
             // True only when camelCasing changes the name, e.g. "next_page" -> "nextPage"; "name"
             // stays unchanged and needs no alias.
-            var hasActualTransformation = this.settings.IsStreaming && camelCaseName != propertyName;
+            var hasActualTransformation = this.settings.CamelCaseAliases && camelCaseName != propertyName;
             
             // Handle field constraints
-            if (hasField && this.settings.IsEnabled)
+            if (hasField && this.settings.PydanticModels)
             {
                 this.needsField = true;  // Need Field import for constraints
             }
             
             // An alias is only added when no Field call is present, because the type string would
             // otherwise already contain one.
-            if ((hadSpecialChars || hasActualTransformation) && !hasField && this.settings.IsEnabled)
+            if ((hadSpecialChars || hasActualTransformation) && !hasField && this.settings.PydanticModels)
             {
                 this.needsField = true;  // Need Field import
                 if (hasActualTransformation)
@@ -540,7 +540,7 @@ namespace CodeGen.Python
         {
             // populate_by_name lets callers use the Python names alongside the camelCase aliases
             // written by RenderFieldLine.
-            if (this.settings.IsStreaming && this.settings.IsEnabled)
+            if (this.settings.CamelCaseAliases && this.settings.PydanticModels)
             {
                 this.needsConfigDict = true;
                 return "\n" + this.RenderIndent(1) + "model_config = ConfigDict(populate_by_name=True)";

@@ -57,7 +57,7 @@ internal static class FastApiServices
         }
         catch
         {
-            // The default instance has both IsEnabled and IsStrict set to false.
+            // The default instance has both PydanticModels and IsStrict set to false.
             services.Add<FastApiSettings>((object)new FastApiSettings());
         }
 

@@ -80,7 +80,7 @@ namespace EvteNia.Python.OpenApi.FastApi
         }
 
         /// <summary>
-        /// FastApiSettings copies PydanticModels, IsStreaming and FastApiValidation by value at the
+        /// FastApiSettings copies PydanticModels, CamelCaseAliases and FastApiValidation by value at the
         /// time the services are configured.
         /// </summary>
         private static void ConfigurePythonFastApiServices(SimpleServiceProvider.ServiceProvider serviceProvider, FastApiOptions fastApiOptions)
@@ -88,7 +88,7 @@ namespace EvteNia.Python.OpenApi.FastApi
             serviceProvider.Add<FastApiSettings>(new FastApiSettings
             {
                 PydanticModels = fastApiOptions.PydanticModels,
-                IsStreaming = fastApiOptions.IsStreaming,
+                CamelCaseAliases = fastApiOptions.CamelCaseAliases,
                 IsStrict = fastApiOptions.FastApiValidation
             });
             FastApiServices.ConfigureTargets(serviceProvider);
