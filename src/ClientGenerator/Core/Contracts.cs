@@ -77,7 +77,7 @@ internal interface IPathRenderer
     string RenderPath(OperationModel operation, ClientSettings model, CodeContext context);
 }
 
-internal interface IImportCollector2 : CodeGen.Support.IImportCollector
+internal interface IImportCollector
 {
     void AddImport(string import, string? symbol = null);
 

@@ -70,12 +70,12 @@ internal class ImportResolver
 
             // Matches the identifier as the first or a later base in "class X(...)": for example
             // "class Color(str, Enum):" matches Enum.
-            var pattern1 = $@"class\s+\w+\s*\((\s*{System.Text.RegularExpressions.Regex.Escape(identifier)}|[^)]*,\s*{System.Text.RegularExpressions.Regex.Escape(identifier)})[\[\s\|,\):]";
+            var baseClassPattern = $@"class\s+\w+\s*\((\s*{System.Text.RegularExpressions.Regex.Escape(identifier)}|[^)]*,\s*{System.Text.RegularExpressions.Regex.Escape(identifier)})[\[\s\|,\):]";
 
             // 只作为基类出现时才需要导入
             if (BaseClassOnlyTypes.Contains(identifier))
             {
-                if (System.Text.RegularExpressions.Regex.IsMatch(expression, pattern1, System.Text.RegularExpressions.RegexOptions.Multiline))
+                if (System.Text.RegularExpressions.Regex.IsMatch(expression, baseClassPattern, System.Text.RegularExpressions.RegexOptions.Multiline))
                 {
                     imports.Add(importStatement);
                 }
@@ -94,7 +94,7 @@ internal class ImportResolver
                 if (System.Text.RegularExpressions.Regex.IsMatch(expression, pattern, System.Text.RegularExpressions.RegexOptions.Multiline) ||
                     System.Text.RegularExpressions.Regex.IsMatch(expression, arrowPattern, System.Text.RegularExpressions.RegexOptions.Multiline) ||
                     System.Text.RegularExpressions.Regex.IsMatch(expression, genericPattern, System.Text.RegularExpressions.RegexOptions.Multiline) ||
-                    System.Text.RegularExpressions.Regex.IsMatch(expression, pattern1, System.Text.RegularExpressions.RegexOptions.Multiline))
+                    System.Text.RegularExpressions.Regex.IsMatch(expression, baseClassPattern, System.Text.RegularExpressions.RegexOptions.Multiline))
                 {
                     imports.Add(importStatement);
                 }

@@ -2,7 +2,7 @@ namespace CodeGen.Support
 {
     using System.Collections.Generic;
 
-    // Services that ServiceRegistration names and no renderer calls yet.
+    // Services that ServiceRegistration names and no renderer calls.
 
     internal interface IFieldTypeRenderer
     {
@@ -233,10 +233,6 @@ namespace CodeGen.Support
     }
 
     internal class UnionCollector : IUnionCollector
-    {
-    }
-
-    internal interface IImportCollector
     {
     }
 

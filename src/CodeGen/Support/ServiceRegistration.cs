@@ -25,7 +25,7 @@ namespace CodeGen.Support
             services.Add<IEnumRenderer, EnumRenderer>();
             services.Add<IRenderPipeline, RenderPipeline>();
             services.Add<IDecoratorScanner, DecoratorScanner>();
-            services.Add<IImportCollector, ImportCollector2>();
+            services.Add<IImportCollector, ImportCollector>();
             services.Add<IConfigSource, ConfigSource>();
             // Validators run in list order, so required and type checks come before ranges,
             // defaults and aliases.
@@ -60,11 +60,11 @@ namespace CodeGen.Support
             services.Add<IPathResolver, PathResolver>();
             services.Add<ITypeAliasProvider, TypeAliasProvider>();
             services.Add<IRefResolver, RefResolver>();
-            services.Add<IImportResolver, ImportResolver2>();
+            services.Add<IImportResolver, FileImportResolver>();
             services.Add<IClassHeaderRenderer, ClassHeaderRenderer>();
             services.Add<IModelValidator, ModelValidator>();
             services.Add<ITypeVarCollector, TypeVarCollector>();
-            services.Add<IDocstringFormatter, DocstringFormatter2>();
+            services.Add<IDocstringFormatter, DocstringFormatter>();
             services.Add<IModelConfigRenderer, ModelConfigRenderer>();
             // The extra-fields part is listed before the field part, and both share the same
             // context, config and enum renderer.

@@ -5,7 +5,7 @@ using Attributes;
 
 namespace CodeGen.Python;
 
-internal class DocstringFormatter2 : CommentRenderer
+internal class DocstringFormatter : CommentRenderer
 {
     public string FormatComment(string comment, string indent)
     {

@@ -9,14 +9,14 @@ namespace CodeGen.Support;
 /// Finds the library imports of a rendered file: those of its CLR types, those the model renderer
 /// collected, and those its text shows, merged into one block with the future import first.
 /// </summary>
-internal class ImportResolver2 : d.IImportResolver
+internal class FileImportResolver : d.IImportResolver
 {
     private const string FutureImport = "from __future__ import annotations";
     private readonly RendererBase renderer;
     private readonly IDependancyGenerate importProvider;
     private readonly List<string> typeImports = new();
 
-    public ImportResolver2(RendererBase renderer, IDependancyGenerate importProvider)
+    public FileImportResolver(RendererBase renderer, IDependancyGenerate importProvider)
     {
         this.renderer = renderer;
         this.importProvider = importProvider;

@@ -9,7 +9,7 @@ namespace ClientGenerator;
 /// Gathers plain imports and from-imports separately so each module appears once and the emitted
 /// block comes out in a stable sorted order.
 /// </summary>
-internal class ImportCollector2 : IImportCollector2
+internal class ImportCollector : IImportCollector
 {
     private readonly HashSet<string> imports = new();
     private readonly Dictionary<string, HashSet<string>> fromImports = new();
