@@ -1,6 +1,6 @@
 namespace ClientGenerator.Core;
 
-// Services that ServiceRegistration names and no generator calls yet.
+// Services that ServiceRegistration names and no generator calls.
 
 internal interface IOptionsBuilderProvider
 {

@@ -38,12 +38,12 @@ namespace CodeGen.Python
         /// </summary>
         private System.Collections.Generic.List<string> typeVarNames = new System.Collections.Generic.List<string>();  // Track TypeVar names for current class
         
-        public PythonModelRenderer(TypeMapper typeMapper, CommentRenderer commentRenderer, TypingImportTracker typingTracker, FastApiSettings gen2Config)
+        public PythonModelRenderer(TypeMapper typeMapper, CommentRenderer commentRenderer, TypingImportTracker typingTracker, FastApiSettings settings)
         {
             this.typeMapper = typeMapper ?? throw new System.ArgumentNullException(nameof(typeMapper));
             this.commentRenderer = commentRenderer ?? throw new System.ArgumentNullException(nameof(commentRenderer));
             this.typingTracker = typingTracker ?? throw new System.ArgumentNullException(nameof(typingTracker));
-            this.settings = gen2Config ?? new FastApiSettings();
+            this.settings = settings ?? new FastApiSettings();
         }
         
         public string RenderClassHeader(ClassInfo context)

@@ -79,13 +79,12 @@ internal class PythonNameConverter : INamingConvention
                 var prevIsUpper = i > 0 && char.IsUpper(chars[i - 1]);
                 var nextIsLower = i < chars.Length - 1 && !char.IsUpper(chars[i + 1]);
                 var prevIsLetter = i > 0 && char.IsLetter(chars[i -1]);
-                // This variable is true when the next character is not a letter or digit, despite
-                // its name. The test below adds an underscore only when the next character is a
-                // letter or digit.
-                var nextIsLetterOrDigit = i < chars.Length - 1 && !char.IsLetterOrDigit(chars[i+1]);
+                // The test below adds an underscore only when the next character is a letter or
+                // digit.
+                var nextIsNotLetterOrDigit = i < chars.Length - 1 && !char.IsLetterOrDigit(chars[i+1]);
 
                 // 只在词边界添加下划线
-                if (prevIsLetter && !nextIsLetterOrDigit && (!prevIsUpper || nextIsLower))
+                if (prevIsLetter && !nextIsNotLetterOrDigit && (!prevIsUpper || nextIsLower))
                 {
                     builder.Append('_');
                 }

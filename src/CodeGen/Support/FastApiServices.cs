@@ -58,7 +58,7 @@ internal static class FastApiServices
         catch
         {
             // The default instance has both PydanticModels and IsStrict set to false.
-            services.Add<FastApiSettings>((object)new FastApiSettings());
+            services.Add<FastApiSettings>(new FastApiSettings());
         }
 
         services.Add<TypeMapper, PythonTypeMapper>();
@@ -69,7 +69,7 @@ internal static class FastApiServices
         services.Add<IIndenter, TextIndenter>();
         services.Add<ITypeAliasParser, TypeAliasParser>();
         services.Add<IDependancyGenerate, TypeImportProvider>();
-        services.Add<CommentRenderer, DocstringFormatter2>();
+        services.Add<CommentRenderer, DocstringFormatter>();
         services.Add<ITypeNameResolver, PythonTypeNameResolver>();
         services.Add<INamingService, PythonParameterNamer>();
     }

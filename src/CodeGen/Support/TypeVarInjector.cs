@@ -47,21 +47,21 @@ namespace CodeGen.Support
             var lines = source.Split('\n');
             var result = new StringBuilder();
             bool hasInserted = false;
-            bool inImports = false;
+            bool pastImports = false;
             
             for (int i = 0; i < lines.Length; i++)
             {
                 var line = lines[i];
                 
-                // Track if we're still in the import section
-                if (!inImports && !string.IsNullOrWhiteSpace(line) && 
+                // Set once the import section has ended
+                if (!pastImports && !string.IsNullOrWhiteSpace(line) && 
                     !line.TrimStart().StartsWith("from ") && !line.TrimStart().StartsWith("import "))
                 {
-                    inImports = true;
+                    pastImports = true;
                 }
                 
                 // Insert TypeVars after imports, before first class definition or its decorators
-                if (!hasInserted && inImports && (line.TrimStart().StartsWith("class ") || line.TrimStart().StartsWith("@")))
+                if (!hasInserted && pastImports && (line.TrimStart().StartsWith("class ") || line.TrimStart().StartsWith("@")))
                 {
                     result.AppendLine();
                     result.Append(typeVarDeclarations.ToString());
