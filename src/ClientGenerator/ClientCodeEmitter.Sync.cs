@@ -46,7 +46,7 @@ namespace ClientGenerator
         /// method whose name ends in "_sync". Its error handling is written in the method, since
         /// the shared _execute_request is async, and its retries go through the sync retry helper.
         /// </summary>
-        private void RenderSyncVariant<T>(T template, OperationModel operation, ClientSettings model, RenderContext context, bool isSync, string methodName) where T : ICodeWriter<T>
+        private void RenderSyncVariant<T>(T template, OperationModel operation, ClientSettings model, RenderContext context, bool inheritsBaseService, string methodName) where T : ICodeWriter<T>
         {
             if (model.ErrorHandlers != null)
             {

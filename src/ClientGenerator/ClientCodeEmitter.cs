@@ -132,12 +132,12 @@ namespace ClientGenerator
             // blank lines.
             template.AppendLine(sb.ToString().TrimEnd());
 
-            // Render retry check method
-            var retryCheckMethod = WriteRetryHelpers(template, model);
+            // Render the retry helpers
+            var retryHelpers = WriteRetryHelpers(template, model);
             // The helper generators return empty text when a feature is off, and empty text is
             // skipped so no blank gaps appear in the class.
-            if (!string.IsNullOrEmpty(retryCheckMethod))
-                template.AppendLine(retryCheckMethod);
+            if (!string.IsNullOrEmpty(retryHelpers))
+                template.AppendLine(retryHelpers);
 
             // Render error handling as a separate method
             var errorHandlingCode = _errorHandlingRenderer.WriteExecuteRequest(model);
@@ -267,13 +267,13 @@ namespace ClientGenerator
 
             template.AppendLine(sb.ToString().TrimEnd());
 
-            var serviceInstancesString = _constructorGenerator.BuildAuthHeadersMethod(model);
-            if (!string.IsNullOrEmpty(serviceInstancesString))
-                template.AppendLine(serviceInstancesString);
+            var authHeadersMethod = _constructorGenerator.BuildAuthHeadersMethod(model);
+            if (!string.IsNullOrEmpty(authHeadersMethod))
+                template.AppendLine(authHeadersMethod);
 
-            var retryCheckMethod = WriteRetryHelpers(template, model);
-            if (!string.IsNullOrEmpty(retryCheckMethod))
-                template.AppendLine(retryCheckMethod);
+            var retryHelpers = WriteRetryHelpers(template, model);
+            if (!string.IsNullOrEmpty(retryHelpers))
+                template.AppendLine(retryHelpers);
 
             RenderMethods(template, operations, model, context, false);
         }
@@ -342,14 +342,14 @@ namespace ClientGenerator
 
             template.AppendLine(sb.ToString().TrimEnd());
 
-            var serviceInstancesString = _constructorGenerator.BuildAuthHeadersMethod(model);
-            if (!string.IsNullOrEmpty(serviceInstancesString))
-                template.AppendLine(serviceInstancesString);
+            var authHeadersMethod = _constructorGenerator.BuildAuthHeadersMethod(model);
+            if (!string.IsNullOrEmpty(authHeadersMethod))
+                template.AppendLine(authHeadersMethod);
 
             RenderMethods(template, operations, model, context, true);
         }
 
-        private void RenderMethods(ISyncWriter template, IEnumerable<OperationModel> operations, ClientSettings model, RenderContext context, bool isSync = false)
+        private void RenderMethods(ISyncWriter template, IEnumerable<OperationModel> operations, ClientSettings model, RenderContext context, bool inheritsBaseService = false)
         {
             // The list is materialized once so name resolution and both render passes see the same
             // operations in the same order.
@@ -361,7 +361,7 @@ namespace ClientGenerator
                 // Indexing the map throws if the resolver left out an operation; every operation
                 // must receive a name.
                 var uniqueMethodName = methodNameMap[op];
-                RenderMethod(template, op, model, context, isSync, uniqueMethodName);
+                RenderMethod(template, op, model, context, inheritsBaseService, uniqueMethodName);
             }
 
             // Sync variants come after all primary methods, so each class lists its primary
@@ -371,12 +371,12 @@ namespace ClientGenerator
                 foreach (var op in operationList)
                 {
                     var uniqueMethodName = methodNameMap[op];
-                    RenderSyncVariant(template, op, model, context, isSync, uniqueMethodName);
+                    RenderSyncVariant(template, op, model, context, inheritsBaseService, uniqueMethodName);
                 }
             }
         }
 
-        private void RenderMethods(IAsyncWriter template, IEnumerable<OperationModel> operations, ClientSettings model, RenderContext context, bool isSync = false)
+        private void RenderMethods(IAsyncWriter template, IEnumerable<OperationModel> operations, ClientSettings model, RenderContext context, bool inheritsBaseService = false)
         {
             var operationList = operations.ToList();
             var methodNameMap = _methodNamingResolver.AssignMethodNames(operationList, model);
@@ -384,7 +384,7 @@ namespace ClientGenerator
             foreach (var op in operationList)
             {
                 var uniqueMethodName = methodNameMap[op];
-                RenderMethod(template, op, model, context, isSync, uniqueMethodName);
+                RenderMethod(template, op, model, context, inheritsBaseService, uniqueMethodName);
             }
 
             if (model.SyncMethods)
@@ -392,15 +392,15 @@ namespace ClientGenerator
                 foreach (var op in operationList)
                 {
                     var uniqueMethodName = methodNameMap[op];
-                    RenderSyncVariant(template, op, model, context, isSync, uniqueMethodName);
+                    RenderSyncVariant(template, op, model, context, inheritsBaseService, uniqueMethodName);
                 }
             }
         }
 
-        private void RenderMethod<T>(T template, OperationModel operation, ClientSettings model, RenderContext context, bool isSync, string methodName) where T : ICodeWriter<T>
+        private void RenderMethod<T>(T template, OperationModel operation, ClientSettings model, RenderContext context, bool inheritsBaseService, string methodName) where T : ICodeWriter<T>
         {
             var signature = _methodSignatureGenerator.BuildMethodSignature(operation, model, methodName);
-            var httpCall = _httpCallGenerator.RenderMethodBodyWithResult(operation, model, isSync).TrimEnd();
+            var httpCall = _httpCallGenerator.RenderMethodBodyWithResult(operation, model, inheritsBaseService).TrimEnd();
             // Four spaces indent the def inside the class; the generated call is expected to carry
             // its own deeper indentation.
             var method = "    " + signature + "\n" + RenderDocstring(operation, model) + httpCall;

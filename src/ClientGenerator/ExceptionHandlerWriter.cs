@@ -23,13 +23,12 @@ internal class ExceptionHandlerWriter : ErrorRenderer
         if (options.ErrorHandlers == null)
             return string.Empty;
 
-        bool isAsync = options.IsAsync;
         // The Python def gets "async " only for async clients; the body is the same in both modes.
-        var syncModifier = isAsync ? "async " : "";
+        var asyncModifier = options.IsAsync ? "async " : "";
 
         var sb = new StringBuilder();
         _ = sb.AppendLine();
-        _ = sb.AppendLine($"    {syncModifier}def _execute_request(self, response: Response) -> Any:");
+        _ = sb.AppendLine($"    {asyncModifier}def _execute_request(self, response: Response) -> Any:");
         _ = sb.AppendLine("        \"\"\"Execute request with configured error handling.\"\"\"");
         _ = sb.AppendLine("        try:");
         _ = sb.AppendLine("            response.raise_for_status()");

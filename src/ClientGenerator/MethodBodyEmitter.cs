@@ -36,7 +36,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
     public string RenderMethodBody(OperationModel operation, ClientSettings options)
         => RenderMethodBodyWithResult(operation, options, false);
 
-    public string RenderMethodBodyWithResult(OperationModel operation, ClientSettings options, bool useBaseUrl)
+    public string RenderMethodBodyWithResult(OperationModel operation, ClientSettings options, bool inheritsBaseService)
     {
         if (operation == null) throw new ArgumentNullException(nameof(operation));
 
@@ -297,7 +297,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         }
 
         // Process response
-        if (useBaseUrl && options.ErrorHandlers != null)
+        if (inheritsBaseService && options.ErrorHandlers != null)
         {
             var awaitPrefix = options.IsAsync ? "await " : "";
             if (returnTypeGenerator.IsVoidResponse(operation))
@@ -534,8 +534,8 @@ internal class MethodBodyEmitter : IHttpCallGenerator
 
     private void GenerateExecuteRequestReturn(StringBuilder builder, OperationModel operation, ClientSettings? options, string returnValue, string indent)
     {
-        var schema = operation.GetResponse();
-        if (schema?.Schemas != null && schema.Schemas.Any())
+        var response = operation.GetResponse();
+        if (response?.Schemas != null && response.Schemas.Any())
         {
             builder.AppendLine($"{indent}return cast($returnType, {returnValue})");
             return;
@@ -548,7 +548,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             if (options != null && options.Mode == ClientMode.Pydantic)
             {
                 var isListModel = returnTypeGenerator.IsListResponse(operation);
-                var wrapperModelName = schema?.ModelType != null ? "$modelType" : model;
+                var wrapperModelName = response?.ModelType != null ? "$modelType" : model;
                 if (isListModel)
                 {
                     builder.AppendLine($"{indent}return [{wrapperModelName}.model_validate(item) for item in {returnValue}]");
@@ -566,8 +566,8 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             }
         }
 
-        var returnTypeName = schema?.TypeName;
-        if (schema?.IsStreaming == true || IsStreamResponse(returnTypeName))
+        var returnTypeName = response?.TypeName;
+        if (response?.IsStreaming == true || IsStreamResponse(returnTypeName))
         {
             builder.AppendLine($"{indent}return response.content");
             return;
@@ -585,7 +585,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             return;
         }
 
-        if (schema?.CompositeType != null)
+        if (response?.CompositeType != null)
         {
             builder.AppendLine($"{indent}return cast($returnType, {returnValue})");
             return;

@@ -6,7 +6,7 @@ using ClientGenerator.Models;
 namespace ClientGenerator;
 
 /// <summary>
-/// Decides whether a parameter or response refers to an API model.
+/// Decides whether a request body or parameter refers to an API model.
 /// </summary>
 internal class ModelParameterFilter : BodySerializer
 {
@@ -14,7 +14,7 @@ internal class ModelParameterFilter : BodySerializer
     /// Only Pydantic mode ever reports a model, since only Pydantic models need serializing. With isUpload set, upload, file and form flags and the
     /// content type are not checked, so upload bodies can still count as models.
     /// </summary>
-    public bool IsModelParameter(ClientSettings options, ParameterDescriptor response, bool isUpload = false)
+    public bool IsModelParameter(ClientSettings options, ParameterDescriptor body, bool isUpload = false)
     {
         if (options.Mode != ClientMode.Pydantic)
         {
@@ -23,28 +23,28 @@ internal class ModelParameterFilter : BodySerializer
 
         if (!isUpload)
         {
-            if (response.IsUpload || response.IsFile || response.IsForm)
+            if (body.IsUpload || body.IsFile || body.IsForm)
             {
                 return false;
             }
         }
 
-        if (response.IsBytes || response.IsStream || response.IsDict)
+        if (body.IsBytes || body.IsStream || body.IsDict)
         {
             return false;
         }
 
         // A missing content type passes; any other type must contain "json", so "application/json"
         // passes and "text/plain" does not.
-        if (!isUpload && !string.IsNullOrEmpty(response.ContentType) && !response.ContentType.Contains("json"))
+        if (!isUpload && !string.IsNullOrEmpty(body.ContentType) && !body.ContentType.Contains("json"))
         {
             return false;
         }
 
         // Python builtin types are never models
-        if (!string.IsNullOrEmpty(response.ModelName))
+        if (!string.IsNullOrEmpty(body.ModelName))
         {
-            var normalized = response.ModelName.ToLowerInvariant();
+            var normalized = body.ModelName.ToLowerInvariant();
             // Comparison is case-insensitive, so "String" and "List[int]" are treated as builtins
             // too. Unlike the overload below, "bytes" is not in this list.
             if (normalized == "str" || normalized == "string" || normalized == "int" ||

@@ -26,7 +26,7 @@ internal class RetryWriter : IHelperMethodGenerator
 
         var retryConfig = options.RetryPolicy;
         bool isAsync = options.IsAsync;
-        var optionsSyncModifier = isAsync ? "async " : "";
+        var asyncModifier = isAsync ? "async " : "";
         
         // In async mode request_func returns an awaitable, so the call and the sleep are both
         // awaited and asyncio.sleep replaces time.sleep.
@@ -39,7 +39,7 @@ internal class RetryWriter : IHelperMethodGenerator
         var statusCodes = string.Join(", ", retryConfig.StatusCodes);
         var sb = new StringBuilder();
         _ = sb.AppendLine();
-        _ = sb.AppendLine($"    {optionsSyncModifier}def _execute_with_retry(self, request_func: {requestType}) -> Response:");
+        _ = sb.AppendLine($"    {asyncModifier}def _execute_with_retry(self, request_func: {requestType}) -> Response:");
         _ = sb.AppendLine($"        \"\"\"Execute request with exponential backoff retry for status codes [{statusCodes}].\"\"\"");
         _ = sb.AppendLine($"        max_attempts = {retryConfig.MaxAttempts}");
         _ = sb.AppendLine($"        base_delay = {retryConfig.BaseDelay.ToString(CultureInfo.InvariantCulture)}");

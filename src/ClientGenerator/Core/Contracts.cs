@@ -16,7 +16,7 @@ internal interface IMethodSignatureGenerator
 
 internal interface IHttpCallGenerator
 {
-    string RenderMethodBodyWithResult(OperationModel operation, ClientSettings options, bool useBaseUrl);
+    string RenderMethodBodyWithResult(OperationModel operation, ClientSettings options, bool inheritsBaseService);
 }
 
 internal interface IMethodNamingResolver

@@ -5,7 +5,7 @@ namespace ClientGenerator.Models;
 /// </summary>
 internal interface BodySerializer
 {
-    bool IsModelParameter(ClientSettings options, ParameterDescriptor response, bool isUpload = false);
+    bool IsModelParameter(ClientSettings options, ParameterDescriptor body, bool isUpload = false);
 
     bool IsModelParameter(ParameterDescriptor parameter);
 }
