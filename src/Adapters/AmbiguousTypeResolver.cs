@@ -28,7 +28,6 @@ namespace Adapters
 
         public bool TryResolve(Type microServiceType)
         {
-            HashSet<string> evteNiaImports = new HashSet<string>(_typeNamespaceHelper.GetNamespaces());
             List<Type> serviceTypes = _typeNamespaceHelper.GetAcceptedTypes();
             // Types assignable to any accepted service type are left out, so only custom types
             // take part in the clash check; duplicate Type entries are folded first so one type

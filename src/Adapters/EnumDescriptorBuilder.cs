@@ -67,7 +67,7 @@ namespace Adapters
                     else
                     {
                         // 没有自定义值就使用枚举名称，非JSON序列化器直接使用数值
-                        val = isTransportDataForJsonSerializer ? enumValuePair.Key : (object)enumValuePair.Value;
+                        val = isTransportDataForJsonSerializer ? enumValuePair.Key : enumValuePair.Value;
                     }
                     
                     enumDetails.Add(new EnumValueInfo
@@ -86,7 +86,7 @@ namespace Adapters
                 for (int i = 0; i < enumValues.Length; i++)
                 {
                     object value = enumValues.GetValue(i);
-                    bool useNewEnumRow = i == enumValues.Length - 1;
+                    bool isLast = i == enumValues.Length - 1;
                     string enumName = Enum.GetName(type, value);
                     // Convert.ToInt32 throws for underlying values outside the int range, such as
                     // large ulong or long members.
@@ -95,7 +95,7 @@ namespace Adapters
                     {
                         Name = enumName,
                         Value = val,
-                        IsLast = useNewEnumRow
+                        IsLast = isLast
                     });
                 }
             }

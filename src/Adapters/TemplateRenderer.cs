@@ -53,7 +53,7 @@ namespace Adapters
             // one.
             _renderer.ResetState();
             StringBuilder output = new StringBuilder();
-            int lineCount = sourceFileMeta.Entries.Count;
+            int entryCount = sourceFileMeta.Entries.Count;
             string contextName = sourceFileMeta.GetContextName() ?? string.Empty;
             List<Type> knownTypes = _knownTypeRegistry.GetKnownTypes();
 
@@ -61,8 +61,8 @@ namespace Adapters
             {
                 // Entries are separated by one blank line, with none after the last; an empty
                 // entry list renders nothing.
-                int lastIndex = lineCount - 1;
-                for (int index = 0; index < lineCount; index++)
+                int lastIndex = entryCount - 1;
+                for (int index = 0; index < entryCount; index++)
                 {
                     SummaryVersion entry = sourceFileMeta.Entries[index];
                     string content = _entryRenderer.Render(entry, true, true);

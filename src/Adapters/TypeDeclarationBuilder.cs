@@ -27,7 +27,7 @@ namespace Adapters
         private readonly IConstructorParameterResolver _constructorParameterResolver;
 
         public TypeDeclarationBuilder(
-            ICodeGenerationSettings options,
+            ICodeGenerationSettings settings,
             ITypeExclusionFilter typeExclusionFilter,
             ISourceReferenceCreator sourceReferenceCreator,
             ITypeReferenceBuilder typeReferenceBuilder,
@@ -39,7 +39,7 @@ namespace Adapters
             IJsonConverterGenerator jsonConverterGenerator,
             IConstructorParameterResolver constructorParameterResolver)
         {
-            _settings = options;
+            _settings = settings;
             _typeExclusionFilter = typeExclusionFilter;
             _sourceReferenceCreator = sourceReferenceCreator;
             _typeReferenceBuilder = typeReferenceBuilder;
@@ -106,7 +106,7 @@ namespace Adapters
                 // match a known interface or its generic definition; those already brought in by
                 // the base type are dropped.
                 List<Type> interfaces = type.GetInterfaces()
-                    .Where(IsClassDeclaration)
+                    .Where(IsIncluded)
                     .Where(interfaceType =>
                         _settings.GetRenderOptions() == IRenderOptions.Everything
                         || (knownInterfaces.Any(knownInterface => CoreExtensions.IsAssignableTo(knownInterface, interfaceType))
@@ -155,17 +155,16 @@ namespace Adapters
             {
                 customDefaultValue = false;
             }
-            JsonConverterMetaData jsonConverterMetaData = new JsonConverterMetaData
+            return new JsonConverterMetaData
             {
                 Name = paramInfo.Name ?? string.Empty,
                 TypeName = _sourceReferenceCreator.Create(paramInfo.ParameterType),
                 DefaultValue = string.Empty,
                 HasCustomDefaultValue = customDefaultValue
             };
-            return jsonConverterMetaData;
         }
 
-        private bool IsClassDeclaration(Type interfaceType)
+        private bool IsIncluded(Type interfaceType)
         {
             return !_typeExclusionFilter.IsExcluded(interfaceType);
         }

@@ -43,15 +43,15 @@ namespace Adapters
                     && entry.GetCategory().Equals(targetEntry.GetCategory()))
                 .ToList();
 
-            string fileNamespaces = _sourceFileTypeNamespaceHelper.GetNamespace(type);
+            string fileNamespace = _sourceFileTypeNamespaceHelper.GetNamespace(type);
 
             // If every entry with the same key and category is in the target's group, the group
             // adds no distinction and is left off.
             if (grouped.Where(entry => entry.GetGroup() == targetEntry.GetGroup()).ToList().Count == grouped.Count)
             {
-                return fileNamespaces;
+                return fileNamespace;
             }
-            return targetEntry.GetGroup() + fileNamespaces;
+            return targetEntry.GetGroup() + fileNamespace;
         }
     }
 }
