@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Attributes;
 using CodeGen.Support;
 
-namespace d
+namespace Adapters
 {
     /// <summary>
     /// One generated file: the type it is named after (OutputPath), the folder it goes to

@@ -9,7 +9,6 @@ using ClientGenerator.Models;
 using CodeGen.Emission;
 using CodeGen.Support;
 using Contracts;
-using d;
 using Implementations;
 
 namespace Adapters

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Attributes;
-using d;
-using e;
+using CodeGen.Models;
 
 namespace Adapters
 {

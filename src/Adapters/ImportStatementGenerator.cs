@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using Attributes;
 using CodeGen.Support;
-using d;
 
 namespace Adapters
 {

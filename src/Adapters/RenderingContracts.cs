@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Attributes;
 
-namespace d
+namespace Adapters
 {
     internal interface ITemplateRenderer
     {
@@ -144,7 +144,7 @@ namespace d
 
     internal interface IEnumDescriptorBuilder
     {
-        EnumInfo Build(Type type, e.FieldSpec? typeConfiguration);
+        EnumInfo Build(Type type, FieldSpec? typeConfiguration);
     }
 
     internal class SummaryEntry

@@ -18,14 +18,14 @@ internal static class ServiceRegistrations
         provider.Add<ITypeAliasFormatter, TypeAliasFormatter>();
         provider.Add<IBuiltinTypeRules, PythonTypeNameRules>();
         provider.Add<IFieldWriter, FieldDeclarationWriter>();
-        provider.Add<d.ITypeDeclarationBuilder, TypeDeclarationBuilder>();
-        provider.Add<d.IEnumDescriptorBuilder, EnumDescriptorBuilder>();
-        provider.Add<d.ICodeGenerationSettings, TypeServices>();
-        provider.Add<d.ITypeExclusionFilter, TypeServices>();
-        provider.Add<d.ISourceReferenceCreator, TypeServices>();
-        provider.Add<d.ITypeReferenceBuilder, TypeServices>();
-        provider.Add<d.IJsonConverterGenerator, TypeServices>();
-        provider.Add<d.IConstructorParameterResolver, TypeServices>();
+        provider.Add<ITypeDeclarationBuilder, TypeDeclarationBuilder>();
+        provider.Add<IEnumDescriptorBuilder, EnumDescriptorBuilder>();
+        provider.Add<ICodeGenerationSettings, TypeServices>();
+        provider.Add<ITypeExclusionFilter, TypeServices>();
+        provider.Add<ISourceReferenceCreator, TypeServices>();
+        provider.Add<ITypeReferenceBuilder, TypeServices>();
+        provider.Add<IJsonConverterGenerator, TypeServices>();
+        provider.Add<IConstructorParameterResolver, TypeServices>();
         provider.Add<Attributes.INameRules, TypeServices>();
     }
 }

@@ -48,7 +48,7 @@ namespace Adapters
                 throw new InvalidOperationException("The OpenApi document has errors: " + string.Join("; ", diagnostic.Errors.Select(error => error.ToString())));
             }
 
-            var host = new PydanticModel(new List<e.FieldSpec>(), new List<d.DocumentSpec>(), document.Info?.Title);
+            var host = new PydanticModel(new List<FieldSpec>(), new List<DocumentSpec>(), document.Info?.Title);
             // All models are declared before any is filled, so that models can refer to each other
             // in any order.
             foreach (var schema in document.Components?.Schemas ?? new Dictionary<string, OpenApiSchema>())

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Attributes;
-using e;
+using CodeGen.Models;
 
 namespace Adapters
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using Attributes;
-using d;
 
 namespace Adapters
 {

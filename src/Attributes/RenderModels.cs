@@ -229,7 +229,7 @@ namespace Attributes
     /// </summary>
     internal class SummaryVersion
     {
-        public d.DocumentSpec? Document { get; set; }
+        public DocumentSpec? Document { get; set; }
 
         public ITypeTemplate? Template { get; set; }
 

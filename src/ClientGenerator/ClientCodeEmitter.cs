@@ -5,8 +5,8 @@ using System.Text;
 using ClientGenerator.Core;
 using CodeGen.Python;
 using CodeGen.Support;
-using e;
-using h;
+using CodeGen.Models;
+using ClientGenerator.Models;
 
 namespace ClientGenerator
 {

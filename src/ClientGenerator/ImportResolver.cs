@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ClientGenerator.Core;
-using h;
+using ClientGenerator.Models;
 
 namespace ClientGenerator
 {

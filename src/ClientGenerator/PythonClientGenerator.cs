@@ -146,7 +146,7 @@ internal class PythonClientGenerator : IClientCodeGenerator {
     /// <summary>
     /// Generates the timeout code from timeout config
     /// </summary>
-    public string FormatTimeout(h.TimeoutSettings? timeout) {
+    public string FormatTimeout(TimeoutSettings? timeout) {
         // Returns an empty string for null or unconfigured settings, and BuildInitBody only calls
         // this after checking IsConfigured, so "timeout = " is never emitted without a value.
         if (timeout == null || !timeout.IsConfigured()) {

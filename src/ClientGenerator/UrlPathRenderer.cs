@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Attributes;
 using ClientGenerator.Core;
-using h;
+using ClientGenerator.Models;
 
 namespace ClientGenerator
 {

@@ -1,4 +1,4 @@
-using e;
+using CodeGen.Models;
 
 namespace Contracts;
 

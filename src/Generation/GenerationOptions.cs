@@ -8,7 +8,7 @@ namespace Generation
     /// The generic options of a pipeline: naming rules, file management and diagnostics, and the
     /// output layout of every file.
     /// </summary>
-    internal class GenerationOptions : IOptions, INamingBuilder, IFileManagementBuilder, IDiagnosticsBuilder, d.IOutputSettings, d.IFileHeaderGenerator
+    internal class GenerationOptions : IOptions, INamingBuilder, IFileManagementBuilder, IDiagnosticsBuilder, IOutputSettings, IFileHeaderGenerator
     {
         private readonly List<Func<INamingContext, string>> typeRules = new();
         private readonly List<Func<INamingContext, string>> pathRules = new();
@@ -115,7 +115,7 @@ namespace Generation
         /// Runs the path rules, then the file name rules, then the type rules over every file, each
         /// rule seeing what the rules before it gave.
         /// </summary>
-        public void ApplyNaming(List<d.DocumentSpec> documents)
+        public void ApplyNaming(List<DocumentSpec> documents)
         {
             foreach (var document in documents)
             {
@@ -154,9 +154,9 @@ namespace Generation
 
         private class NamingContext : INamingContext
         {
-            private readonly d.DocumentSpec document;
+            private readonly DocumentSpec document;
 
-            public NamingContext(d.DocumentSpec document)
+            public NamingContext(DocumentSpec document)
             {
                 this.document = document;
             }

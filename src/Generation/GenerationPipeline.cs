@@ -7,7 +7,7 @@ using Attributes;
 using CodeGen.Python;
 using CodeGen.Support;
 using Contracts;
-using e;
+using CodeGen.Models;
 using EvteNia.Core.Options.Fluent;
 using SimpleServiceProvider;
 
@@ -109,10 +109,10 @@ namespace Generation
         private void AddTypeDocuments(ServiceProvider provider, TypeRegistry registry)
         {
             registry.NameResolver = provider.Get<ITypeNameResolver>();
-            provider.Get<d.IAmbiguousTypeResolver>().TryResolve(null);
+            provider.Get<IAmbiguousTypeResolver>().TryResolve(null);
             var snakeCaseConverter = new ClientGenerator.SnakeCaseConverter();
             var declarations = types.Select(type => registry.GetName(type))
-                .Select(name => new ServiceReference(name, new d.DocumentSpec(snakeCaseConverter.ToSnakeCase(name)) { OutputPath = name, TargetPath = string.Empty }))
+                .Select(name => new ServiceReference(name, new DocumentSpec(snakeCaseConverter.ToSnakeCase(name)) { OutputPath = name, TargetPath = string.Empty }))
                 .ToList();
             for (var index = 0; index < types.Count; index++)
             {
@@ -135,7 +135,7 @@ namespace Generation
             }
 
             options.ApplyNaming(host.Documents);
-            var renderer = provider.Get<d.ITemplateRenderer>();
+            var renderer = provider.Get<ITemplateRenderer>();
             var files = new Dictionary<string, string>();
             foreach (var document in host.Documents)
             {
@@ -155,17 +155,17 @@ namespace Generation
         {
             var registry = new TypeRegistry(types);
             provider.Add<TypeRegistry>(registry);
-            provider.Add<d.IKnownTypeRegistry>(registry);
-            provider.Add<d.ITypeCollector>(registry);
-            provider.Add<d.ITypeNamespaceHelper>(registry);
-            provider.Add<d.ITypeNameProvider>(registry);
-            provider.Add<d.ISourceFileAdditionalContentRetriever>(registry);
-            provider.Add<d.IOutputSettings>(options);
-            provider.Add<d.IFileHeaderGenerator>(options);
-            provider.Add<d.ITemplateRenderer, TemplateRenderer>();
-            provider.Add<d.IEntryRenderer, EntryRenderer>();
-            provider.Add<d.IImportStatementGenerator, ImportStatementGenerator>();
-            provider.Add<d.IAmbiguousTypeResolver, AmbiguousTypeResolver>();
+            provider.Add<IKnownTypeRegistry>(registry);
+            provider.Add<ITypeCollector>(registry);
+            provider.Add<ITypeNamespaceHelper>(registry);
+            provider.Add<ITypeNameProvider>(registry);
+            provider.Add<ISourceFileAdditionalContentRetriever>(registry);
+            provider.Add<IOutputSettings>(options);
+            provider.Add<IFileHeaderGenerator>(options);
+            provider.Add<ITemplateRenderer, TemplateRenderer>();
+            provider.Add<IEntryRenderer, EntryRenderer>();
+            provider.Add<IImportStatementGenerator, ImportStatementGenerator>();
+            provider.Add<IAmbiguousTypeResolver, AmbiguousTypeResolver>();
             return registry;
         }
     }

@@ -55,7 +55,7 @@ internal interface IClientCodeGenerator
 
     string BuildBaseUrlFromEnvFunction(string baseUrlEnvVar);
 
-    string FormatTimeout(h.TimeoutSettings? timeout);
+    string FormatTimeout(TimeoutSettings? timeout);
 
     string BuildAuthHeadersMethod(ClientSettings options);
 }

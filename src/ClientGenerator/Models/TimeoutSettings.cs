@@ -1,4 +1,4 @@
-namespace h;
+namespace ClientGenerator.Models;
 
 /// <summary>
 /// Client timeouts in seconds; Timeout is the single overall value, the others one phase each.

@@ -4,14 +4,14 @@ using Attributes;
 using CodeGen.Support;
 using Contracts;
 
-namespace e
+namespace CodeGen.Models
 {
     /// <summary>
     /// What a generation pipeline reads of a host: its files, type configurations and name.
     /// </summary>
     internal interface HostContext
     {
-        List<d.DocumentSpec> Documents { get; }
+        List<DocumentSpec> Documents { get; }
 
         List<FieldSpec> Fields { get; }
 

@@ -12,24 +12,24 @@ namespace CodeGen.Models
     /// Keeps the files of a generation run. Each Add method creates one file, named after the type
     /// in snake_case, and returns the host so calls can be chained.
     /// </summary>
-    internal abstract class ModelBase<T> : e.HostContext where T : class
+    internal abstract class ModelBase<T> : HostContext where T : class
     {
         private readonly SnakeCaseConverter snakeCaseConverter = new();
 
-        protected ModelBase(List<e.FieldSpec> fields, List<d.DocumentSpec> documents, string name)
+        protected ModelBase(List<FieldSpec> fields, List<DocumentSpec> documents, string name)
         {
             Fields = fields;
             Documents = documents;
             Name = name;
         }
 
-        public List<e.FieldSpec> Fields { get; }
+        public List<FieldSpec> Fields { get; }
 
-        public List<d.DocumentSpec> Documents { get; }
+        public List<DocumentSpec> Documents { get; }
 
         public string Name { get; }
 
-        protected abstract T CreateModel(List<e.FieldSpec> fields, List<d.DocumentSpec> documents, string name);
+        protected abstract T CreateModel(List<FieldSpec> fields, List<DocumentSpec> documents, string name);
 
         public T AddModel(string typeName, out ServiceReference reference)
         {
@@ -67,7 +67,7 @@ namespace CodeGen.Models
 
         private ServiceReference Declare(string fileName, string typeName)
         {
-            var document = new d.DocumentSpec(snakeCaseConverter.ToSnakeCase(fileName)) { OutputPath = typeName, TargetPath = typeName };
+            var document = new DocumentSpec(snakeCaseConverter.ToSnakeCase(fileName)) { OutputPath = typeName, TargetPath = typeName };
             Documents.Add(document);
             var reference = new ServiceReference(typeName, document);
             document.Declaration = reference;

@@ -3,6 +3,6 @@ namespace CodeGen.Python;
 /// <summary>
 /// What the readers and emitters add generated files through.
 /// </summary>
-internal interface IGeneratorHost : e.IModelPart<IGeneratorHost>, e.IClientRegistrar<IGeneratorHost>, e.IAsyncClientRegistrar<IGeneratorHost>
+internal interface IGeneratorHost : IModelPart<IGeneratorHost>, IClientRegistrar<IGeneratorHost>, IAsyncClientRegistrar<IGeneratorHost>
 {
 }

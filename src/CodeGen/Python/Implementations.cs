@@ -4,7 +4,7 @@ using Attributes;
 using CodeGen.Python;
 using CodeGen.Support;
 using Contracts;
-using d;
+using Adapters;
 
 namespace Implementations
 {

@@ -9,7 +9,7 @@ namespace CodeGen.Support;
 /// Finds the library imports of a rendered file: those of its CLR types, those the model renderer
 /// collected, and those its text shows, merged into one block with the future import first.
 /// </summary>
-internal class FileImportResolver : d.IImportResolver
+internal class FileImportResolver : IImportResolver
 {
     private const string FutureImport = "from __future__ import annotations";
     private readonly RendererBase renderer;

@@ -10,8 +10,8 @@ namespace CodeGen.Support
         public static IGeneratorHost CreateEmptyModel()
         {
             return new CodeGen.Models.PydanticModel(
-                new System.Collections.Generic.List<e.FieldSpec>(),
-                new System.Collections.Generic.List<d.DocumentSpec>(),
+                new System.Collections.Generic.List<FieldSpec>(),
+                new System.Collections.Generic.List<DocumentSpec>(),
                 null);
         }
     }
