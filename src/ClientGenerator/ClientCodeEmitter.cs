@@ -90,20 +90,20 @@ namespace ClientGenerator
             var httpClientType = model.IsAsync ? "AsyncClient" : "Client";
 
             var httpImports = new List<string> { httpClientType, "HTTPStatusError" };
-            if (model.Timeouts?.UseTimeout ?? false)
+            if (model.Timeouts?.IsConfigured() ?? false)
             {
                 httpImports.Add("Timeout");
             }
             // Response is imported when error handlers or retries are active, since the rendered
             // helper methods refer to it.
-            if (model.ErrorHandlers != null || (model.RetryPolicy?.Enabled ?? false))
+            if (model.ErrorHandlers != null || (model.RetryPolicy?.IsEnabled ?? false))
             {
                 httpImports.Add("Response");
             }
             template.AddImport("from httpx import " + string.Join(", ", httpImports));
 
             // Retry helpers need asyncio for sleeping between attempts and random for jitter.
-            if (model.RetryPolicy?.Enabled ?? false)
+            if (model.RetryPolicy?.IsEnabled ?? false)
             {
                 template.AddImport("import asyncio");
                 template.AddImport("import random");
@@ -117,7 +117,7 @@ namespace ClientGenerator
 
             // A caller-supplied client is used as is; the configured timeout applies only to the
             // client created here when none is passed.
-            if (model.Timeouts?.UseTimeout ?? false)
+            if (model.Timeouts?.IsConfigured() ?? false)
             {
                 var timeoutParam = _constructorGenerator.FormatTimeout(model.Timeouts!);
                 sb.AppendLine($"        timeout = {timeoutParam}");
@@ -204,15 +204,15 @@ namespace ClientGenerator
             {
                 template.AddImport("import asyncio");
             }
-            if (model.Timeouts?.UseTimeout ?? false)
+            if (model.Timeouts?.IsConfigured() ?? false)
             {
                 httpImports.Add("Timeout");
             }
-            if (model.ErrorHandlers != null || (model.RetryPolicy?.Enabled ?? false))
+            if (model.ErrorHandlers != null || (model.RetryPolicy?.IsEnabled ?? false))
             {
                 httpImports.Add("HTTPStatusError");
             }
-            if (model.RetryPolicy?.Enabled ?? false)
+            if (model.RetryPolicy?.IsEnabled ?? false)
             {
                 httpImports.Add("Response");
             }
@@ -236,7 +236,7 @@ namespace ClientGenerator
             {
                 template.AddImport("import base64");
             }
-            if (model.RetryPolicy?.Enabled ?? false)
+            if (model.RetryPolicy?.IsEnabled ?? false)
             {
                 template.AddImport("import asyncio");
                 template.AddImport("import random");
@@ -303,7 +303,7 @@ namespace ClientGenerator
             {
                 template.AddImport("import asyncio");
             }
-            if (model.RetryPolicy?.Enabled ?? false)
+            if (model.RetryPolicy?.IsEnabled ?? false)
             {
                 httpImports.Add("Response");
                 httpImports.Add("HTTPStatusError");

@@ -26,7 +26,7 @@ namespace ClientGenerator
             }
             // HTTPStatusError is needed by retries as well as error handlers, whereas Response is
             // added only for error handling.
-            if (hasErrorHandling || model.ErrorHandlers != null || (model.RetryPolicy?.Enabled ?? false))
+            if (hasErrorHandling || model.ErrorHandlers != null || (model.RetryPolicy?.IsEnabled ?? false))
             {
                 imports.Add("HTTPStatusError");
             }
@@ -34,7 +34,7 @@ namespace ClientGenerator
             {
                 imports.Add("Response");
             }
-            if (model.Timeouts?.UseTimeout ?? false)
+            if (model.Timeouts?.IsConfigured() ?? false)
             {
                 imports.Add("Timeout");
             }
@@ -46,14 +46,14 @@ namespace ClientGenerator
         {
             foreach (var operation in operations)
             {
-                var body = operation.RequestBody;
+                var body = operation.Body;
                 // A custom model import is needed only for a single JSON object body whose type is
                 // not a built-in scalar, list or dict.
-                if (body != null && body.IsJson && !body.IsCollection && !body.IsFile && !body.IsPrimitive && !string.IsNullOrEmpty(body.TypeName))
+                if (body != null && body.IsJson && !body.IsArray && !body.IsFile && !body.IsPrimitive && !string.IsNullOrEmpty(body.ModelName))
                 {
                     // The comparison ignores case, so "String" and "string" both count as
                     // built-in.
-                    var typeName = body.TypeName.ToLowerInvariant();
+                    var typeName = body.ModelName.ToLowerInvariant();
                     if (typeName != "str" && typeName != "string" && typeName != "int" && typeName != "integer"
                         && typeName != "float" && typeName != "number" && typeName != "bool" && typeName != "boolean"
                         && typeName != "bytes" && !typeName.StartsWith("list[") && !typeName.StartsWith("dict["))
@@ -84,7 +84,7 @@ namespace ClientGenerator
         public IReadOnlyList<string> GetAsyncImports(ClientSettings model)
         {
             // Only an explicitly enabled retry policy adds imports; a null policy gives none.
-            if (model.RetryPolicy?.Enabled != true)
+            if (model.RetryPolicy?.IsEnabled != true)
             {
                 return Array.Empty<string>();
             }

@@ -135,7 +135,7 @@ internal class JsDocGenerator : IDocumentationGenerator
             return "";
         }
 
-        var name = !string.IsNullOrEmpty(parameter.VariableName) ? parameter.VariableName : ToCamelCase(parameter.Name);
+        var name = !string.IsNullOrEmpty(parameter.SanitizedName) ? parameter.SanitizedName : ToCamelCase(parameter.Name);
         var typeName = ParameterTypeName(parameter);
         var description = DescribeParameter(parameter);
         var optional = parameter.IsRequired ? "" : " (optional)";
@@ -147,7 +147,7 @@ internal class JsDocGenerator : IDocumentationGenerator
         var wrapper = options.ResponseWrapper;
 
         // An empty or all-space wrapper counts as none, here as further down.
-        if (operation?.ResponseType == null)
+        if (operation?.Response == null)
         {
             if (string.IsNullOrWhiteSpace(wrapper))
             {
@@ -156,7 +156,7 @@ internal class JsDocGenerator : IDocumentationGenerator
             return "@returns {" + wrapper + "<any>} " + wrapper + " with the API response";
         }
 
-        var typeName = ResponseTypeName(operation.ResponseType);
+        var typeName = ResponseTypeName(operation.Response);
         var description = BuildReturnsDescription(operation, wrapper);
 
         if (!string.IsNullOrWhiteSpace(wrapper))
@@ -178,7 +178,7 @@ internal class JsDocGenerator : IDocumentationGenerator
             var typeName = ParameterTypeName(parameter);
             var description = DescribeParameter(parameter);
             var optional = parameter.IsRequired ? "" : " (optional)";
-            var name = !string.IsNullOrEmpty(parameter.OptionsPropertyName) ? parameter.OptionsPropertyName : ToCamelCase(parameter.Name);
+            var name = !string.IsNullOrEmpty(parameter.SanitizedName) ? parameter.SanitizedName : ToCamelCase(parameter.Name);
             doc.AppendLine(" * @param {" + typeName + "} options." + name + optional + " " + description);
         }
     }
@@ -262,12 +262,12 @@ internal class JsDocGenerator : IDocumentationGenerator
 
     protected virtual string ParameterTypeName(ParameterModel parameter)
     {
-        if (parameter.TypeInfo == null)
+        if (parameter.Type == null)
         {
             return "any";
         }
 
-        var typeName = parameter.TypeInfo.GetTypeReference().Render();
+        var typeName = parameter.Type.GetTypeReference().Render();
         // A rendered type containing "$" becomes a placeholder built from the parameter name;
         // "page_size" gives "$parampageSizeType".
         if (!typeName.Contains("$"))
@@ -275,7 +275,7 @@ internal class JsDocGenerator : IDocumentationGenerator
             return typeName;
         }
 
-        var name = !string.IsNullOrEmpty(parameter.VariableName) ? parameter.VariableName : ToCamelCase(parameter.Name);
+        var name = !string.IsNullOrEmpty(parameter.SanitizedName) ? parameter.SanitizedName : ToCamelCase(parameter.Name);
         return "$param" + name + "Type";
     }
 

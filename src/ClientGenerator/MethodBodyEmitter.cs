@@ -50,7 +50,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         {
             foreach (var param in operation.Parameters)
             {
-                var paramVariableName = param.SanitizedName ?? param.ParameterName;
+                var paramVariableName = param.SanitizedName ?? param.Name;
                 if (localVariableNames.Contains(paramVariableName))
                 {
                     reservedNames.Add(paramVariableName);
@@ -62,7 +62,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
         var urlPath = urlGenerator.RenderPath(operation, options, urlOptions);
         foreach (var param in operation.Parameters?.Where(p => p.Location == ParameterLocation.Path) ?? Enumerable.Empty<ParameterModel>())
         {
-            urlPath = urlPath.Replace("{" + param.PythonName + "}", "{" + ValueOf(param.PythonName) + "}");
+            urlPath = urlPath.Replace("{" + param.SanitizedName + "}", "{" + ValueOf(param.SanitizedName) + "}");
         }
         var urlVarName = reservedNames.Contains("url") ? "_url" : "url";
         builder.AppendLine($"        {urlVarName} = f\"{{self.base_url}}{urlPath}\"");
@@ -83,7 +83,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 builder.AppendLine("            for k, v in {");
                 foreach (var param in queryParams)
                 {
-                    var paramName = param.SanitizedName ?? param.ParameterName;
+                    var paramName = param.SanitizedName ?? param.Name;
                     builder.AppendLine($"                \"{param.Name}\": {paramName},");
                 }
                 builder.AppendLine("            }.items() if v is not None");
@@ -95,7 +95,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 builder.AppendLine($"        {paramsVarName} = {{k: str({ValueOf("v")}) for k, v in {{");
                 foreach (var param in queryParams)
                 {
-                    var paramName = param.SanitizedName ?? param.ParameterName;
+                    var paramName = param.SanitizedName ?? param.Name;
                     builder.AppendLine($"            \"{param.Name}\": {paramName},");
                 }
                 builder.AppendLine("        }.items() if v is not None}");
@@ -118,7 +118,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             var requestBodyName = bodyParam?.SanitizedName ?? "body";
             var bodyIsOptional = bodyParam != null && !bodyParam.IsRequired;
 
-            if (body.IsFormUrlEncoded())
+            if (body.IsForm)
             {
                 if (bodySerializationService.IsModelParameter(body))
                 {
@@ -138,7 +138,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 }
                 isRawContent = true;
             }
-            else if (body.IsMultiFormData())
+            else if (body.IsUpload)
             {
                 // File uploads use multipart/form-data in the Python client
                 bodyParamName = requestBodyName;
@@ -204,7 +204,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 builder.AppendLine($"        {headersVarName}: dict[str, str] = {{k: str({ValueOf("v")}) for k, v in {{**self._get_auth_headers(), ");
                 foreach (var param in parameterHeaderParams!)
                 {
-                    var paramName = param.SanitizedName ?? param.ParameterName;
+                    var paramName = param.SanitizedName ?? param.Name;
                     builder.AppendLine($"            \"{param.Name}\": {paramName},");
                 }
                 builder.AppendLine("        }.items() if v is not None}");
@@ -218,7 +218,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 builder.AppendLine($"        {headersVarName}: dict[str, str] = {{k: str({ValueOf("v")}) for k, v in {{");
                 foreach (var param in parameterHeaderParams!)
                 {
-                    var paramName = param.SanitizedName ?? param.ParameterName;
+                    var paramName = param.SanitizedName ?? param.Name;
                     builder.AppendLine($"            \"{param.Name}\": {paramName},");
                 }
                 builder.AppendLine("        }.items() if v is not None}");
@@ -394,9 +394,9 @@ internal class MethodBodyEmitter : IHttpCallGenerator
 
     private static string? MapCSharpPrimitiveToPython(ResponseTypeInfo? apiType)
     {
-        if (apiType?.Type == null)
+        if (apiType?.ClrType == null)
             return null;
-        if (!CSharpPrimitiveToPython.TryGetValue(apiType.Type, out var pyType))
+        if (!CSharpPrimitiveToPython.TryGetValue(apiType.ClrType, out var pyType))
             return null;
         return pyType;
     }
@@ -427,10 +427,10 @@ internal class MethodBodyEmitter : IHttpCallGenerator
 
     private void GenerateReturn(StringBuilder builder, OperationModel operation, ClientSettings? options, string returnValue, string indent)
     {
-        var response = operation.GetResponse();
+        var response = operation.Response;
         var responseTypeName = response?.TypeName;
-        var hasCompositeType = response?.CompositeType != null;
-        var hasSchemas = response?.Schemas != null && response.Schemas.Any();
+        var hasCompositeType = response?.UnionMembers != null;
+        var hasSchemas = response?.UnionMembers != null && response.UnionMembers.Any();
         if (response?.IsStreaming == true || IsStreamResponse(responseTypeName))
         {
             builder.AppendLine($"{indent}return response.content");
@@ -439,7 +439,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
 
         if (options == null || options.Mode != ClientMode.Pydantic)
         {
-            if (response != null && (response.ModelType != null || response.Type != null || response.CompositeType != null || response.Schemas != null && response.Schemas.Any()))
+            if (response != null && (response.Model != null || response.ClrType != null || response.UnionMembers != null))
             {
                 builder.AppendLine($"{indent}return cast($returnType, {returnValue})");
                 return;
@@ -450,9 +450,9 @@ internal class MethodBodyEmitter : IHttpCallGenerator
 
         if (!hasCompositeType)
         {
-            if (response?.ModelType == null)
+            if (response?.Model == null)
             {
-                if (response?.Type == null)
+                if (response?.ClrType == null)
                 {
                     if (IsSimpleType(responseTypeName))
                     {
@@ -475,7 +475,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             }
         }
 
-        if (!(response != null && (response.ModelType != null || response.Type != null || response.CompositeType != null || response.Schemas != null && response.Schemas.Any())))
+        if (!(response != null && (response.Model != null || response.ClrType != null || response.UnionMembers != null)))
         {
             builder.AppendLine($"{indent}return {returnValue}");
             return;
@@ -486,7 +486,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
 
         if (string.IsNullOrEmpty(model))
         {
-            if (response.CompositeType != null)
+            if (response.UnionMembers != null)
             {
                 builder.AppendLine($"{indent}return cast($returnType, {returnValue})");
                 return;
@@ -512,7 +512,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
                 return;
             }
 
-            if (response.ModelType != null)
+            if (response.Model != null)
             {
                 builder.AppendLine($"{indent}return cast($returnType, {returnValue})");
                 return;
@@ -521,7 +521,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             return;
         }
 
-        var validateTarget = response.ModelType != null ? "$modelType" : model;
+        var validateTarget = response.Model != null ? "$modelType" : model;
         if (isListModel)
         {
             builder.AppendLine($"{indent}return [{validateTarget}.model_validate(item) for item in {returnValue}]");
@@ -534,8 +534,8 @@ internal class MethodBodyEmitter : IHttpCallGenerator
 
     private void GenerateExecuteRequestReturn(StringBuilder builder, OperationModel operation, ClientSettings? options, string returnValue, string indent)
     {
-        var response = operation.GetResponse();
-        if (response?.Schemas != null && response.Schemas.Any())
+        var response = operation.Response;
+        if (response?.UnionMembers != null && response.UnionMembers.Any())
         {
             builder.AppendLine($"{indent}return cast($returnType, {returnValue})");
             return;
@@ -548,7 +548,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             if (options != null && options.Mode == ClientMode.Pydantic)
             {
                 var isListModel = returnTypeGenerator.IsListResponse(operation);
-                var wrapperModelName = response?.ModelType != null ? "$modelType" : model;
+                var wrapperModelName = response?.Model != null ? "$modelType" : model;
                 if (isListModel)
                 {
                     builder.AppendLine($"{indent}return [{wrapperModelName}.model_validate(item) for item in {returnValue}]");
@@ -585,7 +585,7 @@ internal class MethodBodyEmitter : IHttpCallGenerator
             return;
         }
 
-        if (response?.CompositeType != null)
+        if (response?.UnionMembers != null)
         {
             builder.AppendLine($"{indent}return cast($returnType, {returnValue})");
             return;

@@ -59,7 +59,7 @@ internal class MethodSignatureWriter : IMethodSignatureGenerator
         }
         else
         {
-            var originalName = methodNamingService.GetOperationName(operation, operation.OperationGroup ?? "Default", options);
+            var originalName = methodNamingService.GetOperationName(operation, operation.Tag ?? "Default", options);
             methodName = snakeCaseConverter.ToSnakeCase(originalName);
         }
 
@@ -99,7 +99,7 @@ internal class MethodSignatureWriter : IMethodSignatureGenerator
             {
                 signature.Append(", ");
 
-                var baseName = param.SanitizedName ?? param.ParameterName ?? "param";
+                var baseName = param.SanitizedName ?? param.Name ?? "param";
                 var desiredName = baseName;
 
                 // Ensure unique parameter name in method signature
@@ -135,16 +135,16 @@ internal class MethodSignatureWriter : IMethodSignatureGenerator
 
                 // Typed parameters get a placeholder built from the parameter name, to be replaced
                 // later. Untyped parameters fall back to Any.
-                if (param.DataType != null)
+                if (param.Type != null)
                 {
                     // Generate optional types for optional parameters (not required)
                     if (!param.IsRequired)
                     {
-                        signature.Append($"Optional[${param.ParameterName}]");
+                        signature.Append($"Optional[${param.Name}]");
                     }
                     else
                     {
-                        signature.Append($"${param.ParameterName}");
+                        signature.Append($"${param.Name}");
                     }
                 }
                 else

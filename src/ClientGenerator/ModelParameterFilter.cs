@@ -29,7 +29,7 @@ internal class ModelParameterFilter : BodySerializer
             }
         }
 
-        if (body.IsBytes || body.IsStream || body.IsDict)
+        if (body.IsBytes || body.IsBytes || body.IsDict)
         {
             return false;
         }
@@ -65,7 +65,7 @@ internal class ModelParameterFilter : BodySerializer
     /// </summary>
     public bool IsModelParameter(ParameterDescriptor parameter)
     {
-        if (parameter.IsBytes || parameter.IsStream || parameter.IsDict)
+        if (parameter.IsBytes || parameter.IsBytes || parameter.IsDict)
         {
             return false;
         }

@@ -5,8 +5,7 @@ using CodeGen.Support;
 namespace ClientGenerator;
 
 /// <summary>
-/// One operation of the specification, as the client generators read it. Tag, Body and Response
-/// are also read under the other names the generators use.
+/// One operation of the specification, as the client generators read it.
 /// </summary>
 internal class OperationModel
 {
@@ -14,8 +13,6 @@ internal class OperationModel
     /// The first tag, or null for an operation without tags.
     /// </summary>
     public string? Tag { get; set; }
-
-    public string? OperationGroup => Tag;
 
     public string? OperationId { get; set; }
 
@@ -33,16 +30,10 @@ internal class OperationModel
 
     public ParameterDescriptor? Body { get; set; }
 
-    public ParameterDescriptor? RequestBody => Body;
-
     /// <summary>
     /// The success response, or null when the operation returns no content.
     /// </summary>
     public ResponseTypeInfo? Response { get; set; }
-
-    public ResponseTypeInfo? ResponseType => Response;
-
-    public ResponseTypeInfo? GetResponse() => Response;
 
     /// <summary>
     /// Every generated model the operation's parameters, body and response use.

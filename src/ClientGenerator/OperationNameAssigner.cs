@@ -29,7 +29,7 @@ internal class OperationNameAssigner : IMethodNamingResolver
 
         foreach (var operation in operations)
         {
-            var groupName = operation.OperationGroup ?? "Default";
+            var groupName = operation.Tag ?? "Default";
             var originalName = methodNamingService.GetEffectiveName(operation, existingOperationNames, groupName, operations, options);
 
             var methodName = snakeCaseConverter.ToSnakeCase(originalName);
@@ -63,7 +63,7 @@ internal class OperationNameAssigner : IMethodNamingResolver
         var existingSchemaNames = new HashSet<string>();
         foreach (var op in operations)
         {
-            var schemaType = op.GetResponse()?.TypeName;
+            var schemaType = op.Response?.TypeName;
             // Placeholder and built-in return types are skipped because they never become schema
             // class names.
             if (!string.IsNullOrEmpty(schemaType) && schemaType != "void" && schemaType != "None" && schemaType != "bytes" && schemaType != "Blob")
@@ -71,7 +71,7 @@ internal class OperationNameAssigner : IMethodNamingResolver
                 existingSchemaNames.Add(schemaType!);
             }
 
-            var bodyType = op.Body?.Type;
+            var bodyType = op.Body?.ModelName;
             if (!string.IsNullOrEmpty(bodyType))
             {
                 existingSchemaNames.Add(bodyType!);

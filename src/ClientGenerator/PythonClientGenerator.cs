@@ -153,18 +153,18 @@ internal class PythonClientGenerator : IClientCodeGenerator {
             return string.Empty;
         }
         // Use default timeout if specified
-        if (timeout.GetDefault().HasValue) {
+        if (timeout.Timeout.HasValue) {
             // Invariant culture keeps the decimal point, e.g. 2.5 gives Timeout(2.5) rather than
             // Timeout(2,5) under a comma-decimal locale.
-            return $"Timeout({timeout.GetDefault()!.Value.ToString(CultureInfo.InvariantCulture)})";
+            return $"Timeout({timeout.Timeout.Value.ToString(CultureInfo.InvariantCulture)})";
         }
         // Build custom Timeout with connect/read/write; httpx takes per-phase values only after a
         // default, so the phases left out have none.
         List<string> timeoutParts = new List<string> { "None" };
-        if (timeout.GetConnect().HasValue) timeoutParts.Add($"connect={timeout.GetConnect()!.Value.ToString(CultureInfo.InvariantCulture)}");
-        if (timeout.GetRead().HasValue) timeoutParts.Add($"read={timeout.GetRead()!.Value.ToString(CultureInfo.InvariantCulture)}");
-        if (timeout.GetWrite().HasValue) timeoutParts.Add($"write={timeout.GetWrite()!.Value.ToString(CultureInfo.InvariantCulture)}");
-        if (timeout.GetPool().HasValue) timeoutParts.Add($"pool={timeout.GetPool()!.Value.ToString(CultureInfo.InvariantCulture)}");
+        if (timeout.ConnectTimeout.HasValue) timeoutParts.Add($"connect={timeout.ConnectTimeout.Value.ToString(CultureInfo.InvariantCulture)}");
+        if (timeout.ReadTimeout.HasValue) timeoutParts.Add($"read={timeout.ReadTimeout.Value.ToString(CultureInfo.InvariantCulture)}");
+        if (timeout.WriteTimeout.HasValue) timeoutParts.Add($"write={timeout.WriteTimeout.Value.ToString(CultureInfo.InvariantCulture)}");
+        if (timeout.PoolTimeout.HasValue) timeoutParts.Add($"pool={timeout.PoolTimeout.Value.ToString(CultureInfo.InvariantCulture)}");
         // The parts keep a fixed order, e.g. connect 5 and read 30 give Timeout(None, connect=5,
         // read=30).
         return $"Timeout({string.Join(", ", timeoutParts)})";

@@ -36,14 +36,14 @@ internal class RetryWriter : IHelperMethodGenerator
 
         // Codes are joined as "429, 503" and reused in both the docstring and the
         // retry_status_codes list literal.
-        var statusCodes = string.Join(", ", retryConfig.StatusCodes);
+        var statusCodes = string.Join(", ", retryConfig.RetryStatusCodes);
         var sb = new StringBuilder();
         _ = sb.AppendLine();
         _ = sb.AppendLine($"    {asyncModifier}def _execute_with_retry(self, request_func: {requestType}) -> Response:");
         _ = sb.AppendLine($"        \"\"\"Execute request with exponential backoff retry for status codes [{statusCodes}].\"\"\"");
         _ = sb.AppendLine($"        max_attempts = {retryConfig.MaxAttempts}");
-        _ = sb.AppendLine($"        base_delay = {retryConfig.BaseDelay.ToString(CultureInfo.InvariantCulture)}");
-        _ = sb.AppendLine($"        max_delay = {retryConfig.MaxDelay.ToString(CultureInfo.InvariantCulture)}");
+        _ = sb.AppendLine($"        base_delay = {retryConfig.BaseDelaySeconds.ToString(CultureInfo.InvariantCulture)}");
+        _ = sb.AppendLine($"        max_delay = {retryConfig.MaxDelaySeconds.ToString(CultureInfo.InvariantCulture)}");
         _ = sb.AppendLine($"        retry_status_codes = [{statusCodes}]");
         _ = sb.AppendLine();
         _ = sb.AppendLine("        for attempt in range(max_attempts):");

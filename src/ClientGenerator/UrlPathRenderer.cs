@@ -31,17 +31,17 @@ namespace ClientGenerator
             {
                 foreach (var parameter in operation.Parameters.Where(p => p.Location == ParameterLocation.Path))
                 {
-                    // Names must be assigned before PythonName is read; the assignment is repeated
+                    // Names must be assigned before SanitizedName is read; the assignment is repeated
                     // for every parameter in the second loop.
                     ParameterNameAssigner.SanitizeParameterName(parameter, _namingService);
-                    var parameterName = parameter.OriginalName ?? parameter.Name;
+                    var parameterName = parameter.Name;
                     // Typed "{id:int}", optional "{id?}" and plain "{id}" forms are matched,
                     // ignoring case. The name is not regex-escaped, so special characters in it
                     // change the match.
                     var patterns = new[] { "{" + parameterName + ":.*?}", "{" + parameterName + "\\?}", "{" + parameterName + "}" };
                     foreach (var pattern in patterns)
                     {
-                        var pythonName = parameter.PythonName;
+                        var pythonName = parameter.SanitizedName;
                         path = Regex.Replace(path, pattern, "{" + pythonName + "}", RegexOptions.IgnoreCase);
                     }
                 }
@@ -51,10 +51,10 @@ namespace ClientGenerator
                     ParameterNameAssigner.SanitizeParameterName(parameter, _namingService);
                     // Also rewrites quoted '@name' placeholders, for any parameter location, into
                     // f-string fields.
-                    var placeholder = "'@" + parameter.OriginalName + "'";
+                    var placeholder = "'@" + parameter.Name + "'";
                     if (path.Contains(placeholder))
                     {
-                        var pythonName = parameter.PythonName;
+                        var pythonName = parameter.SanitizedName;
                         path = path.Replace(placeholder, "{" + pythonName + "}");
                     }
                 }
@@ -74,8 +74,8 @@ namespace ClientGenerator
             // A path parameter, or one whose quoted '@name' placeholder the path holds, is known;
             // one whose PythonName is null is matched by its Name instead.
             var knownNames = operation.Parameters?
-                .Where(p => p.Location == ParameterLocation.Path || (operation.Path ?? "").Contains("'@" + p.OriginalName + "'"))
-                .Select(p => p.PythonName ?? p.Name)
+                .Where(p => p.Location == ParameterLocation.Path || (operation.Path ?? "").Contains("'@" + p.Name + "'"))
+                .Select(p => p.SanitizedName ?? p.Name)
                 ?? Enumerable.Empty<string>();
             var known = new HashSet<string>(knownNames);
 

@@ -12,19 +12,11 @@ internal class ParameterDescriptor
     /// </summary>
     public string? ModelName { get; set; }
 
-    public string? TypeName => ModelName;
-
-    public string? Type => ModelName;
-
     public bool IsArray { get; set; }
-
-    public bool IsCollection => IsArray;
 
     public bool IsDict { get; set; }
 
     public bool IsBytes { get; set; }
-
-    public bool IsStream => IsBytes;
 
     /// <summary>
     /// True for a body that holds no generated model.
@@ -38,10 +30,6 @@ internal class ParameterDescriptor
     public bool IsUpload => ContentType != null && ContentType.StartsWith("multipart/");
 
     public bool IsFile => IsUpload || ContentType == "application/octet-stream";
-
-    public bool IsFormUrlEncoded() => IsForm;
-
-    public bool IsMultiFormData() => IsUpload;
 
     public bool IsVendorSpecific() => ContentType != null && ContentType.StartsWith("application/vnd.");
 }

@@ -4,23 +4,13 @@ namespace ClientGenerator.Models;
 
 /// <summary>
 /// One parameter of an operation. Name is the name in the specification, SanitizedName the Python
-/// name, and Type its type; each is also read under the other names the generators use.
+/// name, and Type its type.
 /// </summary>
 internal class ParameterModel
 {
     public string Name { get; set; }
 
-    public string ParameterName => Name;
-
-    public string OriginalName => Name;
-
     public string? SanitizedName { get; set; }
-
-    public string? PythonName => SanitizedName;
-
-    public string? VariableName => SanitizedName;
-
-    public string? OptionsPropertyName => SanitizedName;
 
     public ParameterLocation Location { get; set; }
 
@@ -34,8 +24,4 @@ internal class ParameterModel
     public string? Description { get; set; }
 
     public ResponseTypeInfo? Type { get; set; }
-
-    public ResponseTypeInfo? DataType => Type;
-
-    public ResponseTypeInfo? TypeInfo => Type;
 }

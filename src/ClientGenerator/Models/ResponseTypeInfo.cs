@@ -15,19 +15,11 @@ internal class ResponseTypeInfo
 {
     public Type? ClrType { get; set; }
 
-    public Type? Type => ClrType;
-
     public BaseServiceDeclaration? Model { get; set; }
-
-    public BaseServiceDeclaration? ModelType => Model;
 
     public string? TypeName { get; set; }
 
     public List<ResponseTypeInfo>? UnionMembers { get; set; }
-
-    public List<ResponseTypeInfo>? CompositeType => UnionMembers;
-
-    public List<ResponseTypeInfo>? Schemas => UnionMembers;
 
     /// <summary>
     /// The schema this type was read from, when it came from a specification.

@@ -10,8 +10,6 @@ internal class RetryConfig
 {
     public bool IsEnabled { get; set; } = true;
 
-    public bool Enabled => IsEnabled;
-
     public int MaxAttempts { get; set; } = 3;
 
     public double BaseDelaySeconds { get; set; } = 1.0;
@@ -19,10 +17,4 @@ internal class RetryConfig
     public double MaxDelaySeconds { get; set; } = 10.0;
 
     public List<int> RetryStatusCodes { get; set; } = new() { 429, 503 };
-
-    public double BaseDelay => BaseDelaySeconds;
-
-    public double MaxDelay => MaxDelaySeconds;
-
-    public List<int> StatusCodes => RetryStatusCodes;
 }

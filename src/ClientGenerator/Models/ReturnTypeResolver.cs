@@ -9,12 +9,12 @@ internal class ReturnTypeResolver
 {
     public bool IsVoidResponse(OperationModel operation)
     {
-        return operation.GetResponse() == null;
+        return operation.Response == null;
     }
 
     public bool IsListResponse(OperationModel operation)
     {
-        return operation.GetResponse()?.IsList ?? false;
+        return operation.Response?.IsList ?? false;
     }
 
     /// <summary>
@@ -31,7 +31,7 @@ internal class ReturnTypeResolver
     /// </summary>
     public string? GetTypeName(OperationModel operation, HashSet<string>? skippedTypes)
     {
-        var response = operation.GetResponse();
+        var response = operation.Response;
         if (response?.Model == null || (response.TypeName != null && !response.IsList))
         {
             return null;

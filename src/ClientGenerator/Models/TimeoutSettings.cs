@@ -15,17 +15,5 @@ internal class TimeoutSettings
 
     public double? PoolTimeout { get; set; }
 
-    public bool UseTimeout => IsConfigured();
-
     public bool IsConfigured() => Timeout.HasValue || ConnectTimeout.HasValue || ReadTimeout.HasValue || WriteTimeout.HasValue || PoolTimeout.HasValue;
-
-    public double? GetDefault() => Timeout;
-
-    public double? GetConnect() => ConnectTimeout;
-
-    public double? GetRead() => ReadTimeout;
-
-    public double? GetWrite() => WriteTimeout;
-
-    public double? GetPool() => PoolTimeout;
 }
