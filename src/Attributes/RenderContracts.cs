@@ -81,7 +81,7 @@ namespace Attributes
         public Dictionary<string, object> Metadata { get; set; }
     }
 
-    internal interface IDependancyGenerate
+    internal interface ITypeImportProvider
     {
         List<string> CollectTypeImports(IEnumerable<Type> types);
 

@@ -10,7 +10,7 @@ namespace CodeGen.Python;
 /// <summary>
 /// Python 依赖管理器实现
 /// </summary>
-internal class TypeImportProvider : IDependancyGenerate
+internal class TypeImportProvider : ITypeImportProvider
 {
     /// <summary>
     /// Maps a .NET type to the import its Python annotation needs. Nullable entries also exist, but

@@ -68,7 +68,7 @@ internal static class FastApiServices
         services.Add<INamingConvention, PythonNameConverter>();
         services.Add<IIndenter, TextIndenter>();
         services.Add<ITypeAliasParser, TypeAliasParser>();
-        services.Add<IDependancyGenerate, TypeImportProvider>();
+        services.Add<ITypeImportProvider, TypeImportProvider>();
         services.Add<CommentRenderer, DocstringFormatter>();
         services.Add<ITypeNameResolver, PythonTypeNameResolver>();
         services.Add<INamingService, PythonParameterNamer>();

@@ -13,10 +13,10 @@ internal class FileImportResolver : IImportResolver
 {
     private const string FutureImport = "from __future__ import annotations";
     private readonly RendererBase renderer;
-    private readonly IDependancyGenerate importProvider;
+    private readonly ITypeImportProvider importProvider;
     private readonly List<string> typeImports = new();
 
-    public FileImportResolver(RendererBase renderer, IDependancyGenerate importProvider)
+    public FileImportResolver(RendererBase renderer, ITypeImportProvider importProvider)
     {
         this.renderer = renderer;
         this.importProvider = importProvider;
