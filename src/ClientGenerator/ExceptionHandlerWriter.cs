@@ -61,12 +61,12 @@ internal class ExceptionHandlerWriter : ErrorRenderer
 
     public string WriteStatusBranches(ErrorHandlingPolicy policy, string indent)
     {
-        var matches = policy.StatusActions;
+        var statusActions = policy.StatusActions;
         // Each action's codes keep the dictionary's order. A code can sit in only one group, since
         // it is a single key with one action.
-        var noRaiseCodes = matches.Where(kvp => kvp.Value == StatusAction.Ignore).Select(kvp => kvp.Key).ToList();
-        var defaultTypeCodes = matches.Where(kvp => kvp.Value == StatusAction.Json).Select(kvp => kvp.Key).ToList();
-        var raiseErrorCodes = matches.Where(kvp => kvp.Value == StatusAction.Raise).Select(kvp => kvp.Key).ToList();
+        var noRaiseCodes = statusActions.Where(kvp => kvp.Value == StatusAction.Ignore).Select(kvp => kvp.Key).ToList();
+        var jsonCodes = statusActions.Where(kvp => kvp.Value == StatusAction.Json).Select(kvp => kvp.Key).ToList();
+        var raiseErrorCodes = statusActions.Where(kvp => kvp.Value == StatusAction.Raise).Select(kvp => kvp.Key).ToList();
 
         var sb = new StringBuilder();
         bool hasIfBlock = false;
@@ -80,11 +80,11 @@ internal class ExceptionHandlerWriter : ErrorRenderer
             _ = sb.AppendLine($"{indent}    return None");
             hasIfBlock = true;
         }
-        if (defaultTypeCodes.Any())
+        if (jsonCodes.Any())
         {
-            var defaultTypeCodesStr = string.Join(", ", defaultTypeCodes);
+            var jsonCodesStr = string.Join(", ", jsonCodes);
             var condition = hasIfBlock ? "elif" : "if";
-            _ = sb.AppendLine($"{indent}{condition} e.response.status_code in [{defaultTypeCodesStr}]:");
+            _ = sb.AppendLine($"{indent}{condition} e.response.status_code in [{jsonCodesStr}]:");
             // Json codes return the error response's decoded body as the result.
             _ = sb.AppendLine($"{indent}    return e.response.json()");
             hasIfBlock = true;

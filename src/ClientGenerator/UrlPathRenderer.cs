@@ -72,7 +72,7 @@ namespace ClientGenerator
         private string EscapeUnknownPlaceholders(string path, OperationModel operation)
         {
             // A path parameter, or one whose quoted '@name' placeholder the path holds, is known;
-            // one whose PythonName is null is matched by its Name instead.
+            // one whose SanitizedName is null is matched by its Name instead.
             var knownNames = operation.Parameters?
                 .Where(p => p.Location == ParameterLocation.Path || (operation.Path ?? "").Contains("'@" + p.Name + "'"))
                 .Select(p => p.SanitizedName ?? p.Name)
