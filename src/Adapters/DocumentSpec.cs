@@ -52,8 +52,6 @@ namespace Adapters
 
         public bool IsCustomFile() => CustomTypeName != null;
 
-        public string? GetCustomTypeName() => CustomTypeName;
-
         public SummaryVersion AddEntry(SummaryVersion entry)
         {
             entry.Document = this;

@@ -27,7 +27,7 @@ namespace Adapters
         {
             // Either the global callback or the type's own configuration can switch on name-based
             // values; a missing callback counts as off.
-            bool isTransportDataForJsonSerializer = (_settings.IsTransportDataForJsonSerializerCallback?.Invoke(type) ?? false) || typeConfiguration?.GetIsTransportDataForJsonSerializer() == true;
+            bool isTransportDataForJsonSerializer = (_settings.IsTransportDataForJsonSerializerCallback?.Invoke(type) ?? false) || typeConfiguration?.IsTransportDataForJsonSerializer == true;
             List<EnumValueInfo> enumDetails = new List<EnumValueInfo>();
             // Half the formatted type name's length; a formatted name of 12 characters gives 6.
             int enumDetailsMaxKeyLength = _typeNameFormatter.Format(type).Length / 2;

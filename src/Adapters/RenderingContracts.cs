@@ -156,14 +156,6 @@ namespace Adapters
         public string Category { get; set; }
 
         public string Group { get; set; }
-
-        public Type GetSubjectType() => SubjectType;
-
-        public string GetKey() => Key;
-
-        public string GetCategory() => Category;
-
-        public string GetGroup() => Group;
     }
 
     internal class JsonConverterMetaCreatorCommand

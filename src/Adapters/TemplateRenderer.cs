@@ -65,11 +65,11 @@ namespace Adapters
                 {
                     SummaryVersion entry = sourceFileMeta.Entries[index];
                     string content = _entryRenderer.Render(entry, true, true);
-                    if (sourceFileMeta.IsCustomFile() && !string.IsNullOrEmpty(sourceFileMeta.GetCustomTypeName()))
+                    if (sourceFileMeta.IsCustomFile() && !string.IsNullOrEmpty(sourceFileMeta.CustomTypeName))
                     {
                         // The custom-file placeholder is replaced only when a custom type name is
                         // set; otherwise it stays in the output.
-                        content = content.Replace("$EvteNia.CustomFile.TypeName", sourceFileMeta.GetCustomTypeName());
+                        content = content.Replace("$EvteNia.CustomFile.TypeName", sourceFileMeta.CustomTypeName);
                     }
 
                     if (_contentPostProcessor != null)

@@ -29,7 +29,7 @@ namespace Adapters
 
             // SingleOrDefault throws when more than one entry's subject type matches the type.
             SummaryEntry? targetEntry = summaryEntries
-                .SingleOrDefault(entry => CoreExtensions.IsAssignableTo(entry.GetSubjectType(), type));
+                .SingleOrDefault(entry => CoreExtensions.IsAssignableTo(entry.SubjectType, type));
 
             if (targetEntry == null)
             {
@@ -38,19 +38,19 @@ namespace Adapters
 
             List<SummaryEntry> grouped = _summaryEntryCollector.GetEntries()
                 .Where(entry =>
-                    entry.GetKey().Equals(targetEntry.GetKey())
-                    && entry.GetCategory().Equals(targetEntry.GetCategory()))
+                    entry.Key.Equals(targetEntry.Key)
+                    && entry.Category.Equals(targetEntry.Category))
                 .ToList();
 
             string fileNamespace = _sourceFileTypeNamespaceHelper.GetNamespace(type);
 
             // If every entry with the same key and category is in the target's group, the group
             // adds no distinction and is left off.
-            if (grouped.Where(entry => entry.GetGroup() == targetEntry.GetGroup()).ToList().Count == grouped.Count)
+            if (grouped.Where(entry => entry.Group == targetEntry.Group).ToList().Count == grouped.Count)
             {
                 return fileNamespace;
             }
-            return targetEntry.GetGroup() + fileNamespace;
+            return targetEntry.Group + fileNamespace;
         }
     }
 }

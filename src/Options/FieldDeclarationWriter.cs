@@ -71,15 +71,15 @@ internal class FieldDeclarationWriter : IFieldWriter
     /// </summary>
     private bool HasConstraints(FieldConstraints constraints)
     {
-        return !string.IsNullOrEmpty(constraints.GetDescription())
-            || constraints.GetMinLength().HasValue
-            || constraints.GetMaxLength().HasValue
-            || !string.IsNullOrEmpty(constraints.GetPattern())
-            || constraints.GetMinimum().HasValue
-            || constraints.GetMaximum().HasValue
-            || constraints.GetMinItems().HasValue
-            || constraints.GetMaxItems().HasValue
-            || constraints.IsDeprecated();
+        return !string.IsNullOrEmpty(constraints.Description)
+            || constraints.MinLength.HasValue
+            || constraints.MaxLength.HasValue
+            || !string.IsNullOrEmpty(constraints.Pattern)
+            || constraints.Minimum.HasValue
+            || constraints.Maximum.HasValue
+            || constraints.MinItems.HasValue
+            || constraints.MaxItems.HasValue
+            || constraints.Deprecated;
     }
 
     private string BuildFieldCall(IFieldContext context)
@@ -96,23 +96,23 @@ internal class FieldDeclarationWriter : IFieldWriter
             arguments.Add($"alias='{context.Alias.Replace("\\", "\\\\").Replace("'", "\\'")}'");
         }
 
-        if (!string.IsNullOrEmpty(constraints.GetDescription()))
+        if (!string.IsNullOrEmpty(constraints.Description))
         {
-            var description = EscapeString(constraints.GetDescription());
+            var description = EscapeString(constraints.Description);
             arguments.Add($"description=\"{description}\"");
         }
 
-        if (constraints.GetMinLength().HasValue)
+        if (constraints.MinLength.HasValue)
         {
-            arguments.Add(string.Format("min_length={0}", constraints.GetMinLength().Value));
+            arguments.Add(string.Format("min_length={0}", constraints.MinLength.Value));
         }
 
-        if (constraints.GetMaxLength().HasValue)
+        if (constraints.MaxLength.HasValue)
         {
-            arguments.Add(string.Format("max_length={0}", constraints.GetMaxLength().Value));
+            arguments.Add(string.Format("max_length={0}", constraints.MaxLength.Value));
         }
 
-        var pattern = constraints.GetPattern();
+        var pattern = constraints.Pattern;
         if (!string.IsNullOrEmpty(pattern))
         {
             // A raw string cannot end in a backslash or contain an unescaped quote, so these
@@ -128,53 +128,53 @@ internal class FieldDeclarationWriter : IFieldWriter
             }
         }
 
-        if (constraints.GetMinimum().HasValue)
+        if (constraints.Minimum.HasValue)
         {
             // A missing exclusive flag counts as inclusive (ge or le).
-            if (constraints.GetExclusiveMinimum().GetValueOrDefault())
+            if (constraints.ExclusiveMinimum.GetValueOrDefault())
             {
                 // The invariant culture keeps the decimal point as ".", so the output is valid
                 // Python in every locale.
-                arguments.Add(string.Format(CultureInfo.InvariantCulture, "gt={0}", constraints.GetMinimum().Value));
+                arguments.Add(string.Format(CultureInfo.InvariantCulture, "gt={0}", constraints.Minimum.Value));
             }
             else
             {
-                arguments.Add(string.Format(CultureInfo.InvariantCulture, "ge={0}", constraints.GetMinimum().Value));
+                arguments.Add(string.Format(CultureInfo.InvariantCulture, "ge={0}", constraints.Minimum.Value));
             }
         }
 
-        if (constraints.GetMaximum().HasValue)
+        if (constraints.Maximum.HasValue)
         {
-            if (constraints.GetExclusiveMaximum().GetValueOrDefault())
+            if (constraints.ExclusiveMaximum.GetValueOrDefault())
             {
-                arguments.Add(string.Format(CultureInfo.InvariantCulture, "lt={0}", constraints.GetMaximum().Value));
+                arguments.Add(string.Format(CultureInfo.InvariantCulture, "lt={0}", constraints.Maximum.Value));
             }
             else
             {
-                arguments.Add(string.Format(CultureInfo.InvariantCulture, "le={0}", constraints.GetMaximum().Value));
+                arguments.Add(string.Format(CultureInfo.InvariantCulture, "le={0}", constraints.Maximum.Value));
             }
         }
 
-        if (constraints.GetMinItems().HasValue)
+        if (constraints.MinItems.HasValue)
         {
-            arguments.Add(string.Format("min_items={0}", constraints.GetMinItems().Value));
+            arguments.Add(string.Format("min_items={0}", constraints.MinItems.Value));
         }
 
-        if (constraints.GetMaxItems().HasValue)
+        if (constraints.MaxItems.HasValue)
         {
-            arguments.Add(string.Format("max_items={0}", constraints.GetMaxItems().Value));
+            arguments.Add(string.Format("max_items={0}", constraints.MaxItems.Value));
         }
 
-        if (constraints.GetExample() != null)
+        if (constraints.Example != null)
         {
-            var example = FormatExample(constraints.GetExample());
+            var example = FormatExample(constraints.Example);
             if (example != null)
             {
                 arguments.Add("example=" + example);
             }
         }
 
-        if (constraints.IsDeprecated())
+        if (constraints.Deprecated)
         {
             arguments.Add("deprecated=True");
         }

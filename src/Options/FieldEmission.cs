@@ -63,29 +63,5 @@ namespace CodeGen.Emission
         public object? Example { get; set; }
 
         public bool Deprecated { get; set; }
-
-        public string? GetDescription() => Description;
-
-        public int? GetMinLength() => MinLength;
-
-        public int? GetMaxLength() => MaxLength;
-
-        public string? GetPattern() => Pattern;
-
-        public decimal? GetMinimum() => Minimum;
-
-        public decimal? GetMaximum() => Maximum;
-
-        public bool? GetExclusiveMinimum() => ExclusiveMinimum;
-
-        public bool? GetExclusiveMaximum() => ExclusiveMaximum;
-
-        public int? GetMinItems() => MinItems;
-
-        public int? GetMaxItems() => MaxItems;
-
-        public object? GetExample() => Example;
-
-        public bool IsDeprecated() => Deprecated;
     }
 }

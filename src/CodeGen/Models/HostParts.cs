@@ -116,8 +116,6 @@ namespace CodeGen.Models
         public Dictionary<string, string> GetCustomValueStrings() => customValueStrings;
 
         public bool GetIsCustomValue() => customValues.Count > 0;
-
-        public bool GetIsTransportDataForJsonSerializer() => IsTransportDataForJsonSerializer;
     }
 
     internal interface ITypeCommentGeneratorExtension
